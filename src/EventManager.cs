@@ -6,8 +6,8 @@ using UnityEngine;
 
 public enum LoopOrCycleEvents
 {
-    LoopEvent,  // Loops the current event (replays the event all over to start) 
-    CycleEvent,  // CyclesTo the next event (plays the next event after the 
+    LoopEvents,  // Loops the current event (replays the event all over to start) 
+    CycleEvents,  // CyclesTo the next event (plays the next event after the 
 }
 
 public class EventManager : MonoBehaviour

@@ -20,6 +20,14 @@ public class InputHandler : MonoBehaviour
 	private SteamVR_RenderModel[] _trackedObjectIDs = new SteamVR_RenderModel[2];
 	private SteamVR_Controller.Device[] _devices = new SteamVR_Controller.Device[2];
 
+	public static class ButtonMask
+	{
+		public const ulong Touchpad = SteamVR_Controller.ButtonMask.Touchpad;
+		public const ulong Grip = SteamVR_Controller.ButtonMask.Grip;
+		public const ulong Trigger = SteamVR_Controller.ButtonMask.Trigger;
+		public const ulong Menu = SteamVR_Controller.ButtonMask.ApplicationMenu;
+	}
+
 	public enum ControllerMode
 	{
 		Arb,

@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+
+/// <summary>
+/// The start program: does the engine's part. Each line of standard input is one frame and names
+/// the keys held in it (KeyCode names); a number alone runs that many frames with no key.
+/// </summary>
+public static class Program
+{
+    const float FrameTime = 1f / 90f;
+    static readonly string[] SampleEvents = { "Dummy-Events", "Tau-Pair-Events", "BB-Events-4" };
+
+    public static int Main(string[] args)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        var eventFiles = args.Length > 0
+            ? args
+            : SampleEvents.Select(e => Path.Combine(AppContext.BaseDirectory, "events", e + ".csv")).ToArray();
+        var scene = Scene.Build(eventFiles);
+        EngineHost.Begin();
+
+        string line;
+        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            int frames;
+            if (int.TryParse(line.Trim(), out frames))
+            {
+                for (var i = 0; i < frames && !EngineHost.QuitRequested; i++) Frame(scene, new string[0]);
+            }
+            else
+            {
+                Frame(scene, line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            }
+            Console.WriteLine(Status(scene));
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// Runs one frame with the given input, then waits out the rest of the frame's real time.
+    /// A token is a KeyCode name, a gamepad button name, or name=value for a gamepad axis.
+    /// </summary>
+    static void Frame(Scene scene, string[] tokens)
+    {
+        var watch = Stopwatch.StartNew();
+        var keys = new List<KeyCode>();
+        var buttons = new List<string>();
+        var axes = new Dictionary<string, float>();
+        foreach (var token in tokens)
+        {
+            KeyCode key;
+            var parts = token.Split('=');
+            if (parts.Length == 2) axes[parts[0]] = float.Parse(parts[1], CultureInfo.InvariantCulture);
+            else if (Enum.TryParse(token, out key)) keys.Add(key);
+            else buttons.Add(token);
+        }
+        Input.SetFrame(keys, buttons, axes);
+        EngineHost.Tick(FrameTime);
+        var rest = FrameTime - watch.Elapsed.TotalSeconds;
+        if (rest > 0) Thread.Sleep(TimeSpan.FromSeconds(rest));
+    }
+
+    static string Status(Scene scene)
+    {
+        var belle = scene.BelleII.transform;
+        var alive = scene.BelleII.GetComponentsInChildren<ParticleController>().Count(p => p.CurrentState == ParticleState.Alive);
+        return string.Format("event={0} time={1} paused={2} alive={3} detector={4} rotation={5}",
+            Utility.GetEventManager().CurrentEventName, scene.Timeboard.text,
+            Utility.GetEventController().IsPaused(), alive, belle.position, belle.eulerAngles);
+    }
+}
