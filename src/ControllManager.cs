@@ -21,8 +21,8 @@ public class ControllManager : MonoBehaviour {
 
 
 	/// <summary>
-	/// DebugMode is copied to the event controller and input handler only here, so changing it
-	/// later has no effect on them.
+	/// DebugMode and SingleControllerMode are copied to the event controller and input handler
+	/// only here, so changing them later has no effect on them.
 	/// </summary>
 	void Start() {
 		_detectorController = Utility.GetDetectorController ();
@@ -30,6 +30,7 @@ public class ControllManager : MonoBehaviour {
 		_eventController.DebugMode = DebugMode;
 		_inputHandler = Utility.GetInputHandler ();
 		_inputHandler.DebugMode = DebugMode;
+		_inputHandler.SingleControllerMode = SingleControllerMode;
 		// cross-section view = yz plane
 		if (CrossSectionView) {
 			// This is a toggle, not a set: it runs once at start when CrossSectionView is true,

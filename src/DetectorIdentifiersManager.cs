@@ -61,10 +61,9 @@ public class DetectorIdentifiersManager : MonoBehaviour
         for (var i = 0; i < _points.Length; i++)
         {
             _points[i].startSize = 0.1f;
-            // The modified particles are not written back with SetParticles, so these values stay
-            // in the local array.
             _points[i].position = detectorIdentifierData[i].Position * size;
         }
+        _detectorIdentifiers.SetParticles(_points, _points.Length);
     }
 
     private void Update()

@@ -440,6 +440,7 @@ public class EventManager : MonoBehaviour
                 _particleConstantsManager.GetColorByParticleType(curParticleData.ParticleType);
             curParticleData.FirstTime = firstMeas.Time;
             curParticleData.LastTime = endPoint.Time;
+            curParticleData.FinalPosition = endPoint.Position;
 
             // Add current particle track to the event's list of particles
             // (use particle type as a key to get all tracks of a specific particle trpe)

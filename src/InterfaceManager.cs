@@ -93,6 +93,10 @@ public class InterfaceManager : MonoBehaviour
     {
         SetParticleTrailLength((int)newLength);
     }
+    public void SetParticleTrailLength(int newLength)
+    {
+        _particleSystemsManager.SetParticleTrailLength(newLength);
+    }
 
 
     public void SetPathLinesDisplayStateByParticleType(string particleType, bool bStateOnOff)

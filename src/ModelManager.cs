@@ -246,7 +246,7 @@ public class ModelManager : MonoBehaviour
 				activeModelName2 = "Active_TOP_Cuttest";
 				break;
 			case "ARICH":
-				activeModelName = "Active_ARICH_AeogelSupportPlate";
+				activeModelName = "Active_ARICH_AerogelSupport";
 				activeModelName2 = "Active_ARICH_ModuleWindow";
 				break;
 			case "ECL":
@@ -293,7 +293,7 @@ public class ModelManager : MonoBehaviour
 				activeModelName2 = "Active_TOP_Cuttest";
 				break;
 			case "ARICH":
-				activeModelName = "Active_ARICH_AeogelSupportPlate";
+				activeModelName = "Active_ARICH_AerogelSupport";
 				activeModelName2 = "Active_ARICH_ModuleWindow";
 				break;
 			case "ECL":

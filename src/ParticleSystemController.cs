@@ -211,6 +211,8 @@ public class ParticleSystemController : MonoBehaviour
                         m += delta * factor;
                     }
                     _points[i].position = m;
+                    particleController.transform.localPosition = m;
+                    particleController.ParticleTrailController.RecordPosition();
 
                     // possible should just inject the current detectorName into the particleData
                     particleController.SetCurrentDetector(dataPoint.DetectorName);
@@ -332,9 +334,10 @@ public class ParticleSystemController : MonoBehaviour
 
     public void SetParticleSize(float newSize)
     {
-        // Only particles not yet resized pick this up, see the one-time scaling in
-        // UpdateParticles.
+        // Every particle is resized again by the one-time scaling in UpdateParticles.
         _currentParticleScale = newSize;
+        _allParticlesScaled = false;
+        if (_hasBeenScaledAlready != null) Array.Clear(_hasBeenScaledAlready, 0, _hasBeenScaledAlready.Length);
     }
 
     public void Kill()

@@ -2,7 +2,8 @@ using DigitalRuby.FastLineRenderer;
 using UnityEngine;
 
 /// <summary>
-/// Collects segments from every trail during a frame; Update resets the renderer and the counter.
+/// Collects segments from every trail during a frame; Update hands them to the renderer, applies
+/// them and resets the counter.
 /// </summary>
 public class ParticleTrailsManager : MonoBehaviour
 {
@@ -33,8 +34,15 @@ public class ParticleTrailsManager : MonoBehaviour
 
     void Update()
     {
-        // Update calls Reset and Apply but never hands the stored segments to the renderer.
         FastLineRenderer.Reset();
+        var properties = new FastLineRendererProperties();
+        for (var i = 0; i < _highestIndex; i++)
+        {
+            properties.Start = _startPoints[i];
+            properties.End = _endPoints[i];
+            properties.Color = _colors[i];
+            FastLineRenderer.AddLine(properties, false, false);
+        }
         FastLineRenderer.Apply();
         _highestIndex = 0;
     }
