@@ -45,7 +45,9 @@ public static class Program
 
     /// <summary>
     /// Runs one frame with the given input, then waits out the rest of the frame's real time.
-    /// A token is a KeyCode name, a gamepad button name, or name=value for a gamepad axis.
+    /// A token is a KeyCode name, a gamepad button name, name=value for a gamepad axis, or a VR
+    /// controller's input: Left. or Right. then Connect, Disconnect, Trigger, Grip, Touchpad, Menu
+    /// or Pad=x,y (the touchpad axis).
     /// </summary>
     static void Frame(Scene scene, string[] tokens)
     {
@@ -53,13 +55,29 @@ public static class Program
         var keys = new List<KeyCode>();
         var buttons = new List<string>();
         var axes = new Dictionary<string, float>();
+        var pressed = new Dictionary<GameObject, ulong> { { scene.ControllerLeft, 0 }, { scene.ControllerRight, 0 } };
+        var pads = new Dictionary<GameObject, Vector2> { { scene.ControllerLeft, Vector2.zero }, { scene.ControllerRight, Vector2.zero } };
         foreach (var token in tokens)
         {
             KeyCode key;
             var parts = token.Split('=');
-            if (parts.Length == 2) axes[parts[0]] = float.Parse(parts[1], CultureInfo.InvariantCulture);
+            var controller = token.StartsWith("Left.") ? scene.ControllerLeft : token.StartsWith("Right.") ? scene.ControllerRight : null;
+            var control = controller == null ? null : parts[0].Substring(parts[0].IndexOf('.') + 1);
+            if (control == "Pad")
+            {
+                var xy = parts[1].Split(',');
+                pads[controller] = new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+            }
+            else if (control == "Connect" || control == "Disconnect") controller.GetComponent<SteamVR_TrackedObject>().enabled = control == "Connect";
+            else if (control != null) pressed[controller] |= (ulong)typeof(InputHandler.ButtonMask).GetField(control).GetValue(null);
+            else if (parts.Length == 2) axes[parts[0]] = float.Parse(parts[1], CultureInfo.InvariantCulture);
             else if (Enum.TryParse(token, out key)) keys.Add(key);
             else buttons.Add(token);
+        }
+        foreach (var controller in pressed.Keys)
+        {
+            Scene.Device(controller).SetState(pressed[controller], pads[controller]);
+            controller.GetComponent<SteamVR_TrackedController>().triggerPressed = (pressed[controller] & InputHandler.ButtonMask.Trigger) != 0;
         }
         Input.SetFrame(keys, buttons, axes);
         EngineHost.Tick(FrameTime);

@@ -46,29 +46,29 @@ public class Scene
 
         var camera = new GameObject("Main Camera") { tag = "MainCamera" };
         camera.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0, 0, -6);
+        camera.transform.position = new Vector3(0, 0, -4);
 
         scene.BelleII = Tagged("BelleII", "BelleII");
         scene.BelleII.AddComponent<TransformManager>();
         var active = Child(scene.BelleII, "ActiveModels");
         var passive = Child(scene.BelleII, "PassiveModels");
-        var offset = 0f;
+        var offset = -4.2f;
         foreach (var section in ModelSections.Concat(new[] { "Active_BKLM", "Active_TOP_Scintilator", "Active_ARICH", "ARICH_Envelope" }))
         {
             var parent = Child(section.StartsWith("Passive") ? passive : active, section);
-            Piece(parent, section + "_Piece", MergedParts.Contains(section) ? section : "Untagged", offset += 0.1f);
+            Piece(parent, section + "_Piece", MergedParts.Contains(section) ? section : "Untagged", new Vector3(offset += 0.35f, 0, 0));
         }
-        Piece(GameObject.Find("Active_ECL"), "Active_ECL_Barrel", "Active_ECL_Barrel", 0.1f);
-        Piece(Tagged("Enclosure", "DetectorEnclosure", scene.BelleII), "EnclosurePiece", "Untagged", 3f);
-        Piece(Tagged("CutAway", "CrossSectionView", scene.BelleII), "CutAwayPiece", "Untagged", 2.5f);
+        var ecl = GameObject.Find("Active_ECL_Piece").transform.localPosition;
+        Piece(GameObject.Find("Active_ECL"), "Active_ECL_Barrel", "Active_ECL_Barrel", ecl + new Vector3(0, 0.4f, 0));
+        Piece(Tagged("Enclosure", "DetectorEnclosure", scene.BelleII), "EnclosurePiece", "Untagged", new Vector3(0, -1.5f, 0));
+        Piece(Tagged("CutAway", "CrossSectionView", scene.BelleII), "CutAwayPiece", "Untagged", new Vector3(0, -1.5f, 0.5f));
 
         var hangar = new GameObject("Hangar");
-        Piece(Child(hangar, "Hangar_Bars"), "Bar", "Hangar_Bars", 0);
+        Piece(Child(hangar, "Hangar_Bars"), "Bar", "Hangar_Bars", new Vector3(0, 4.5f, 0));
         scene.HangarWalls = Child(hangar, "Hangar_Walls");
-        var walls = new[] { new Vector3(0, 0, 5), new Vector3(5, 0, 0), new Vector3(0, 4, 0), new Vector3(0, 0, -5), new Vector3(0, -3, 0), new Vector3(-5, 0, 0) };
+        var walls = new[] { new Vector3(0, 0, 6), new Vector3(6, 0, 0), new Vector3(0, 5, 0), new Vector3(0, 0, -6), new Vector3(0, -3, 0), new Vector3(-6, 0, 0) };
         var directions = Enum.GetNames(typeof(DistanceCalculator.Directions));
-        var planeObjects = walls.Select((position, i) => Piece(scene.HangarWalls, "Wall_" + directions[i], "Hangar_Walls", 0)).ToArray();
-        for (var i = 0; i < walls.Length; i++) planeObjects[i].transform.position = walls[i];
+        var planeObjects = walls.Select((position, i) => Piece(scene.HangarWalls, "Wall_" + directions[i], "Hangar_Walls", position)).ToArray();
         new GameObject("DistanceController").AddComponent<DistanceCalculator>().PlaneObjects = planeObjects;
         new GameObject("MeshMerger").AddComponent<MeshMerger>();
 
@@ -123,9 +123,11 @@ public class Scene
         new GameObject("Gamepad").AddComponent<XboxControllerInterface>();
 
         var rig = Tagged("CameraRig", "CameraRig");
+        rig.transform.position = camera.transform.position;
         scene.ControllerLeft = Controller(rig, "ControllerLeft", 1);
         scene.ControllerRight = Controller(rig, "ControllerRight", 2);
         scene.ControllerRight.AddComponent<Pointer>().Activated = true;
+        scene.ControllerRight.transform.localPosition = new Vector3(GameObject.Find("Active_CDC_Piece").transform.position.x, 0, 0);
         var manager = rig.AddComponent<SteamVR_ControllerManager>();
         manager.left = scene.ControllerLeft;
         manager.right = scene.ControllerRight;
@@ -170,13 +172,14 @@ public class Scene
         return Tagged(name, "Untagged", parent);
     }
 
-    static GameObject Piece(GameObject parent, string name, string tag, float offset)
+    static GameObject Piece(GameObject parent, string name, string tag, Vector3 position)
     {
         var piece = GameObject.CreatePrimitive(PrimitiveType.Cube);
         piece.name = name;
         piece.tag = tag;
         piece.transform.SetParent(parent.transform, false);
-        piece.transform.localPosition = new Vector3(0, offset, 0);
+        piece.transform.localPosition = position;
+        piece.transform.localScale = Vector3.one * 0.3f;
         piece.GetComponent<MeshRenderer>().sharedMaterial = Standard;
         return piece;
     }

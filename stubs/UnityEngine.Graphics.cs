@@ -176,7 +176,8 @@ namespace UnityEngine
 
         internal abstract IEnumerable<Vector3> LocalPoints();
 
-        /// <summary>Where the ray enters the collider's world bounds, or -1 if it misses them.</summary>
+        /// <summary>Where the ray enters the collider's world bounds, or -1 if it misses them or
+        /// starts inside them.</summary>
         internal float Entry(Ray ray)
         {
             var matrix = transform.localToWorldMatrix;
@@ -200,7 +201,7 @@ namespace UnityEngine
                 near = Math.Max(near, Math.Min(t1, t2));
                 far = Math.Min(far, Math.Max(t1, t2));
             }
-            return near <= far ? (float)near : -1;
+            return near > 0 && near <= far ? (float)near : -1;
         }
     }
 
