@@ -1,16 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class StartupTests
 {
+    static string[] TypesAndCounts(ParticleSystemsManager systems, PathLinesManager lines)
+    {
+        return systems.GetComponentsInChildren<ParticleSystemController>().Select(s => s.ParticleType + " particles " + s.ParticleControllers.Length)
+            .Concat(lines.GetComponentsInChildren<PathLinesController>().Select(d => d.name + " lines " + d.FastLineRenderer.DrawnLines.Count))
+            .OrderBy(s => s, StringComparer.Ordinal).ToArray();
+    }
+
+    static string ImageName(GameObject canvas)
+    {
+        return canvas.GetComponentInChildren<Image>().sprite.name;
+    }
+
     [Fact]
-    public void StartLoadsTheFirstEventIntoTheParticleSystemsLinesAndClock()
+    public void StartAndLoadEventHandTheParsedEventToParticleSystemsLinesClockAndImages()
     {
         var play = new Play().Start();
 
         var events = Utility.GetEventManager();
+        var systems = Utility.GetParticleSystemsManager();
+        var lines = Utility.GetPathLinesManager();
+        var time = Utility.GetTimeManager();
         Assert.Equal("Dummy-Events", events.CurrentEventName);
+        Assert.Equal(10, Utility.GetParticleConstantsManager().ParticleConstantDataByType.Count);
+        Assert.Equal(new[] { "e+ lines 9", "e+ particles 2", "e- lines 11", "e- particles 2", "gamma lines 3", "gamma particles 1" }, TypesAndCounts(systems, lines));
+        Assert.Equal(0f, time.GetStartTime());
+        Assert.Equal(0f, time.GetCurrentTime());
+        Assert.Equal(4.916f + 10f, time.GetEndTime(), 4);
+        Assert.Equal("Dummy-Events", ImageName(Utility.GetEventCanvasI()));
+        Assert.Equal("BelleII-image", ImageName(Utility.GetEventCanvasII()));
+
+        events.LoadEvent("Tau-Pair-Events");
+        Assert.Equal(LoadingState.Loading, events.LoadingState);
+        Assert.Equal(3, systems.GetComponentsInChildren<ParticleSystemController>().Length);
+        play.Loaded();
+
+        Assert.Equal(1, events.GetCurrentEventIndex());
+        Assert.Equal(new[] { "gamma lines 7", "gamma particles 2", "mu+ lines 5", "mu+ particles 1", "mu- lines 6", "mu- particles 1", "pi+ lines 3", "pi+ particles 1", "pi- lines 5", "pi- particles 1" }, TypesAndCounts(systems, lines));
+        Assert.Equal(0.001f, time.GetStartTime());
+        Assert.Equal(11.111f + 10f, time.GetEndTime(), 4);
+        Assert.Equal("Tau-Pair-Events", ImageName(Utility.GetEventCanvasII()));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void KeysStepThroughTheEventsAndResetSceneReturnsToEventZeroPausedAndHidden()
+    {
+        var files = Enumerable.Range(0, 12).Select(i => Play.Event("StartupNav" + i, "1,0,e-,CDC,0,0,0,0,100,0,0,1")).ToArray();
+        var play = new Play(files).Start();
+        var events = Utility.GetEventManager();
+        var ui = Utility.GetInterfaceManager();
+        ui.LoadEvent("StartupNav5");
+        play.Loaded();
+        Assert.Equal("StartupNav5", events.CurrentEventName);
+        var visited = new List<int>();
+        foreach (var key in new[] { KeyCode.N, KeyCode.N, KeyCode.P, KeyCode.P, KeyCode.B, KeyCode.N })
+        {
+            play.Press(key).Loaded();
+            visited.Add(events.GetCurrentEventIndex());
+        }
+        Assert.Equal(new[] { 1, 2, 1, 1, 11, 0 }, visited);
+        ui.SetEventLoopHandling(0);
+        Assert.Equal(LoopOrCycleEvents.CycleEvents, events.EndOfEventHandling);
+        ui.SetEventLoopHandling(1);
+        Assert.Equal(LoopOrCycleEvents.LoopEvents, events.EndOfEventHandling);
+
+        var belle = play.Scene.BelleII.transform;
+        var origin = belle.position;
+        var hud = play.Scene.Timeboard.transform.parent.gameObject;
+        var speedSprite = GameObject.FindWithTag("TimeSpeedIndicator").GetComponent<Image>();
+        play.Press(KeyCode.T).Press(KeyCode.G).Frames(20, KeyCode.W);
+        Assert.True(hud.activeSelf);
+        Assert.NotEqual(origin, belle.position);
+        Assert.False(belle.Find("Enclosure").gameObject.activeSelf);
+
+        Utility.GetControllManager().ResetScene();
+        play.Loaded().Frames(100);
+
+        Assert.Equal("StartupNav0", events.CurrentEventName);
+        Assert.True(Utility.GetEventController().IsPaused());
+        Assert.Equal(0f, Utility.GetTimeManager().GetCurrentTime());
+        Assert.False(hud.activeSelf);
+        Assert.Equal("TimeSpeedIndicatorA", speedSprite.sprite.name);
+        Assert.True(Vector3.Distance(origin, belle.position) < 1e-4f);
+        Assert.True(belle.Find("Enclosure").gameObject.activeSelf);
+        ui.LoadEvent("StartupNav7");
+        play.Loaded().Press(KeyCode.N).Loaded();
+        Assert.Equal(1, events.GetCurrentEventIndex());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void LoadEventRefusesANewLoadWhileOneRunsAndOnlyLogsAnUnknownName()
+    {
+        var play = new Play().Start();
+        var events = Utility.GetEventManager();
+
+        events.LoadEvent(1);
+        events.LoadEvent(2);
+        play.Loaded();
+        Assert.Equal("Tau-Pair-Events", events.CurrentEventName);
+
+        var log = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            Utility.GetInterfaceManager().LoadEvent("No-Such-Events");
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Contains("invalid event name, could not load event: No-Such-Events", log.ToString());
+        Assert.Equal(LoadingState.Loaded, events.LoadingState);
+        Assert.Equal(1, events.GetCurrentEventIndex());
         Assert.Empty(EngineHost.Exceptions);
     }
 }
