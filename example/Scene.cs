@@ -75,15 +75,16 @@ public class Scene
         var identifiers = Child(scene.BelleII, "DetectorIdentifiers").AddComponent<ParticleSystem>();
         scene.DetectorIdentifiersManager = new DetectorIdentifiersManager(identifiers);
 
+        // Before the event manager, whose reader thread reads the constants' defaults set in Start.
+        var constants = Tagged("ParticleConstantsManager", "ParticleConstantsManager").AddComponent<ParticleConstantsManager>();
+        constants.ParticleConstantsDataFile = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "ParticleConstants.csv")));
+        constants.DefaultMaterial = new Material(Shader.Find("Particles/Additive")) { name = "ParticleMaterial" };
         var eventManager = Tagged("EventManager", "EventManager").AddComponent<EventManager>();
         eventManager.EventCsvFiles = eventFiles.Select(f => new TextAsset(File.ReadAllText(f)) { name = Path.GetFileNameWithoutExtension(f) }).ToArray();
         eventManager.EventTitleImages = eventManager.EventCsvFiles.Select(f => (Texture)new Texture2D(8, 8) { name = f.name }).ToArray();
         eventManager.IndexOfEventToLoadOnStart = 0;
         eventManager.LoadEventOnStart = true;
         Tagged("DetectorConstantsManager", "DetectorConstantsManager").AddComponent<DetectorConstantsManager>();
-        var constants = Tagged("ParticleConstantsManager", "ParticleConstantsManager").AddComponent<ParticleConstantsManager>();
-        constants.ParticleConstantsDataFile = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "ParticleConstants.csv")));
-        constants.DefaultMaterial = new Material(Shader.Find("Particles/Additive")) { name = "ParticleMaterial" };
 
         var systemPrefab = new GameObject("ParticleSystemPrefab");
         systemPrefab.AddComponent<ParticleSystem>();
