@@ -304,8 +304,6 @@ namespace UnityEngine
             localScale = new Vector3(worldScale.x / parentScale.x, worldScale.y / parentScale.y, worldScale.z / parentScale.z);
         }
 
-        public int childCount { get { return _children.Count; } }
-
         public IEnumerator GetEnumerator()
         {
             return _children.ToList().GetEnumerator();
@@ -317,7 +315,7 @@ namespace UnityEngine
             return _children.FirstOrDefault(c => !c.Destroyed && c.name == childName);
         }
 
-        public Vector3 lossyScale
+        Vector3 lossyScale
         {
             get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); }
         }

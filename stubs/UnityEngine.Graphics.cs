@@ -33,11 +33,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture;
-        public Rect rect;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture.name };
+            return new Sprite { texture = texture, name = texture.name };
         }
     }
 
@@ -75,7 +74,6 @@ namespace UnityEngine
         }
 
         public void SetTexture(string propertyName, Texture value) { _textures[propertyName] = value; }
-        public Texture GetTexture(string propertyName) { Texture value; return _textures.TryGetValue(propertyName, out value) ? value : null; }
         public void SetFloat(string propertyName, float value) { _floats[propertyName] = value; }
         public void SetInt(string propertyName, int value) { _floats[propertyName] = value; }
         public float GetFloat(string propertyName) { float value; return _floats.TryGetValue(propertyName, out value) ? value : 0f; }
@@ -263,8 +261,6 @@ namespace UnityEngine
             public float startSize;
             public Color startColor;
         }
-
-        public int particleCount { get { return _particles.Count; } }
 
         public void Emit(int count)
         {

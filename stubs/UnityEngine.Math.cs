@@ -42,8 +42,6 @@ namespace UnityEngine
         public static Vector2 right { get { return new Vector2(1, 0); } }
 
         public float sqrMagnitude { get { return x * x + y * y; } }
-        public float magnitude { get { return Mathf.Sqrt(sqrMagnitude); } }
-
         public static float SqrMagnitude(Vector2 v) { return v.sqrMagnitude; }
 
         public static float Angle(Vector2 from, Vector2 to)
@@ -59,11 +57,6 @@ namespace UnityEngine
             return Angle(from, to) * Mathf.Sign(from.x * to.y - from.y * to.x);
         }
 
-        public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
-        public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-        public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 
         public override string ToString()
         {
@@ -78,13 +71,10 @@ namespace UnityEngine
         public float z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) : this(x, y, 0) { }
 
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
         public static Vector3 up { get { return new Vector3(0, 1, 0); } }
-        public static Vector3 down { get { return new Vector3(0, -1, 0); } }
-        public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
         public static Vector3 right { get { return new Vector3(1, 0, 0); } }
         public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
         public static Vector3 back { get { return new Vector3(0, 0, -1); } }
@@ -179,8 +169,6 @@ namespace UnityEngine
             var u = Vector3.Cross(f, r);
             return FromBasis(r, u, f);
         }
-
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
         // Rotation whose matrix has the columns r, u and f.
         static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)

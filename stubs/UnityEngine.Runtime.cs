@@ -132,10 +132,7 @@ namespace UnityEngine
     {
         public TooltipAttribute(string tooltip)
         {
-            this.tooltip = tooltip;
         }
-
-        public readonly string tooltip;
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -143,10 +140,7 @@ namespace UnityEngine
     {
         public RequireComponent(Type requiredComponent)
         {
-            m_Type0 = requiredComponent;
         }
-
-        public Type m_Type0;
     }
 }
 
