@@ -337,7 +337,10 @@ public class ParticleSystemController : MonoBehaviour
         // Every particle is resized again by the one-time scaling in UpdateParticles.
         _currentParticleScale = newSize;
         _allParticlesScaled = false;
-        if (_hasBeenScaledAlready != null) Array.Clear(_hasBeenScaledAlready, 0, _hasBeenScaledAlready.Length);
+        if (_hasBeenScaledAlready != null)
+        {
+            Array.Clear(_hasBeenScaledAlready, 0, _hasBeenScaledAlready.Length);
+        }
     }
 
     public void Kill()
