@@ -239,6 +239,7 @@ public class ParticleSystemController : MonoBehaviour
                     Vector3 finalPosition = particleData.FinalPosition;
                     // Dead particles rest at their recorded final position.
                     _points[i].position = finalPosition;
+                    particleController.transform.localPosition = finalPosition;
                 }
             }
             _myparticleSystem.SetParticles(_points, _points.Length);
@@ -297,6 +298,10 @@ public class ParticleSystemController : MonoBehaviour
             {
                 point.startColor = Color.clear;
             }
+            else if (_bShowDeadParticles)
+            {
+                point.startColor = Color.white;
+            }
             if (!_bShowDeadParticles)
             {
                 point.startColor = Color.clear;
@@ -337,10 +342,7 @@ public class ParticleSystemController : MonoBehaviour
         // Every particle is resized again by the one-time scaling in UpdateParticles.
         _currentParticleScale = newSize;
         _allParticlesScaled = false;
-        if (_hasBeenScaledAlready != null)
-        {
-            Array.Clear(_hasBeenScaledAlready, 0, _hasBeenScaledAlready.Length);
-        }
+        Array.Clear(_hasBeenScaledAlready, 0, _hasBeenScaledAlready.Length);
     }
 
     public void Kill()
