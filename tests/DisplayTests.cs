@@ -74,16 +74,19 @@ public class DisplayTests
         var ui = Utility.GetInterfaceManager();
         var trails = Utility.GetParticleTrailsManager().FastLineRenderer;
 
-        ui.ShowDeadParticles(true);
         ui.SetCurrentTime(0.75f);
         play.Frames(1);
+        ui.ShowDeadParticles(true);
         ui.SetParticleSize(0.8f);
         play.Frames(1);
         var electron = SystemOf("e-").ParticleControllers[0];
         Assert.True(electron.gameObject.activeSelf);
+        Assert.Equal(Color.white, Point("e-").startColor);
         Assert.Equal(new Vector3(0, 0, 0.3f), Point("e-").position);
+        Assert.Equal(new Vector3(0, 0, 0.3f), electron.transform.localPosition);
         Assert.Equal(0.08f, Point("e-").startSize, 5);
         Assert.Equal(0.4f, Point("mu-").startSize, 5);
+        Assert.Equal("mu-", Utility.GetParticleConstantsManager().GetTextureByParticleType("mu-").name);
         Assert.Equal(Vector3.one * 0.8f, SystemOf("mu-").ParticleControllers[0].transform.localScale);
         Assert.Equal(Vector3.one * 0.8f, electron.transform.localScale);
 
