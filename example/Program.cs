@@ -14,7 +14,12 @@ using UnityEngine;
 public static class Program
 {
     const float FrameTime = 1f / 90f;
-    static readonly string[] SampleEvents = { "Dummy-Events", "Tau-Pair-Events", "BB-Events-4" };
+    public static readonly string[] SampleEvents =
+    {
+        "Dummy-Events", "Tau-Pair-Events", "BB-Events-4", "Bhabha-Events", "Mu-Pair-Events",
+        "Gamma-Pair-Events", "Pi-Pair-Events", "K-Pair-Events", "Proton-Events",
+        "Radiative-Bhabha-Events", "Charm-Events", "B-Events"
+    };
 
     public static int Main(string[] args)
     {

@@ -82,7 +82,7 @@ public class InterfaceTests
         ui.GatherEventNameInfo(ref names);
         ui.GatherParticleTypeInfo(ref types);
         Assert.Equal("Dummy-Events", eventName);
-        Assert.Equal(new[] { "Dummy-Events", "Tau-Pair-Events", "BB-Events-4" }, names);
+        Assert.Equal(Program.SampleEvents, names);
         Assert.Equal(new[] { "e+", "e-", "gamma" }, types.OrderBy(t => t, System.StringComparer.Ordinal));
         Assert.Empty(EngineHost.Exceptions);
     }

@@ -25,7 +25,7 @@ public class Play
 
     public static string[] Samples()
     {
-        return new[] { "Dummy-Events", "Tau-Pair-Events", "BB-Events-4" }
+        return Program.SampleEvents
             .Select(e => Path.Combine(System.AppContext.BaseDirectory, "events", e + ".csv")).ToArray();
     }
 
