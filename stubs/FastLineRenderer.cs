@@ -28,7 +28,7 @@ namespace DigitalRuby.FastLineRenderer
         }
 
         /// <summary>Keeps a copy, since the callers reuse one properties object for every line.</summary>
-        public bool AddLine(FastLineRendererProperties props, bool startCap = false, bool endCap = false)
+        public bool AddLine(FastLineRendererProperties props, bool startCap, bool endCap)
         {
             _added.Add(new FastLineRendererProperties
             {

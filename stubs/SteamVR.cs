@@ -68,12 +68,12 @@ public static class SteamVR_Controller
             return _stateFrame == Time.frameCount && (_state & ~_previous & buttonMask) != 0;
         }
 
-        public Vector2 GetAxis(EVRButtonId buttonId = EVRButtonId.k_EButton_Axis0)
+        public Vector2 GetAxis(EVRButtonId buttonId)
         {
             return buttonId == EVRButtonId.k_EButton_Axis0 ? _touchpad : Vector2.zero;
         }
 
-        public void TriggerHapticPulse(ushort durationMicroSec = 500, EVRButtonId buttonId = EVRButtonId.k_EButton_Axis0)
+        public void TriggerHapticPulse(ushort durationMicroSec, EVRButtonId buttonId)
         {
             HapticPulses.Add(durationMicroSec);
         }

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -68,8 +67,6 @@ namespace UnityEngine
             if (original is GameObject) return clone as T;
             return clone.GetComponent(original.GetType()) as T;
         }
-
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
     }
 
     public enum PrimitiveType { Cube }
@@ -207,7 +204,6 @@ namespace UnityEngine
         public string tag
         {
             get { return Owner.tag; }
-            set { Owner.tag = value; }
         }
 
         public override string name
@@ -218,7 +214,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : class { return Owner.GetComponent<T>(); }
         public Component GetComponent(string type) { return Owner.GetComponent(type); }
-        public T GetComponentInChildren<T>() where T : class { return Owner.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : class { return Owner.GetComponentsInChildren<T>(); }
 
         internal virtual void OnAdded() { }
@@ -335,7 +330,6 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
         }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -483,9 +477,7 @@ namespace UnityEngine
 
         internal static Component Create(Type type)
         {
-            return type.GetConstructor(Type.EmptyTypes) != null
-                ? (Component)Activator.CreateInstance(type)
-                : (Component)RuntimeHelpers.GetUninitializedObject(type);
+            return (Component)Activator.CreateInstance(type);
         }
 
         internal static GameObject Clone(GameObject original)

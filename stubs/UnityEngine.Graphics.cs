@@ -47,19 +47,16 @@ namespace UnityEngine
         readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
         readonly HashSet<string> _keywords = new HashSet<string>();
 
-        public Shader shader;
         public int renderQueue = -1;
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             color = Color.white;
         }
 
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
             renderQueue = source.renderQueue;
             _floats = new Dictionary<string, float>(source._floats);
             _colors = new Dictionary<string, Color>(source._colors);
@@ -244,7 +241,7 @@ namespace UnityEngine
                     var distance = collider.Entry(ray);
                     if (distance < 0 || distance >= best) continue;
                     best = distance;
-                    hitInfo = new RaycastHit { collider = collider, distance = distance, point = ray.origin + ray.direction * distance };
+                    hitInfo = new RaycastHit { collider = collider };
                 }
             }
             return hitInfo.collider != null;
@@ -301,7 +298,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine.UI

@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-        public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
@@ -55,12 +54,6 @@ namespace UnityEngine
         public static float SignedAngle(Vector2 from, Vector2 to)
         {
             return Angle(from, to) * Mathf.Sign(from.x * to.y - from.y * to.x);
-        }
-
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
         }
     }
 
@@ -219,7 +212,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
-            set { this = Euler(value); }
         }
 
         static float Wrap(double radians)
@@ -242,11 +234,6 @@ namespace UnityEngine
         {
             var t = 2 * Vector3.Cross(new Vector3(q.x, q.y, q.z), v);
             return v + q.w * t + Vector3.Cross(new Vector3(q.x, q.y, q.z), t);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
         }
     }
 
@@ -344,21 +331,13 @@ namespace UnityEngine
 
         public static Color white { get { return new Color(1, 1, 1, 1); } }
         public static Color clear { get { return new Color(0, 0, 0, 0); } }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-        }
     }
 
     public struct Rect
     {
-        public float x;
-        public float y;
-        public float width;
-        public float height;
-
-        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public Rect(float x, float y, float width, float height)
+        {
+        }
     }
 
     [Serializable]
@@ -391,7 +370,5 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public float distance;
-        public Vector3 point;
     }
 }

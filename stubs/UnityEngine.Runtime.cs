@@ -30,7 +30,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, A, B, C, D, E, F, G, N, P, Q, R, S, T, V, W, X, Z, Escape, Equals, Minus, KeypadPlus, KeypadMinus
+        A, B, C, D, E, F, G, N, P, Q, R, S, T, V, W, X, Z, Escape, Equals, Minus, KeypadPlus, KeypadMinus
     }
 
     /// <summary>The host sets each frame's held keys, buttons and axes before it ticks.</summary>
