@@ -200,8 +200,9 @@ public class DisplayTests
         var data = Utility.GetParticleSystemsManager().ParticleDataByTrackId[2];
         var saved = new SavedParticleData();
         saved.SetFromParticleData(4, 1.5f, data);
-        Assert.Equal(new object[] { 4, 1.5f, 2, 0, "e+", data.SpriteColor, 0f, 4.564f, new Vector3(-0.978711f, -0.855642f, -0.39f) },
-            new object[] { saved.Index, saved.TimeSaved, saved.TrackId, saved.ParentTrackId, saved.ParticleType, saved.SpriteColor, saved.FirstTime, saved.LastTime, saved.FinalPosition });
+        Assert.Equal(new object[] { 4, 1.5f, 2, 0, "e+", data.SpriteColor, 0f, 4.564f },
+            new object[] { saved.Index, saved.TimeSaved, saved.TrackId, saved.ParentTrackId, saved.ParticleType, saved.SpriteColor, saved.FirstTime, saved.LastTime });
+        NavigationTests.Near(new Vector3(-0.978711f, -0.855642f, -0.39f), saved.FinalPosition);
         Assert.Same(data.Measurements, saved.Measurements);
         Assert.Same(data.MeasurementTimeStamps, saved.MeasurementTimeStamps);
 
