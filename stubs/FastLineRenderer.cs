@@ -28,14 +28,13 @@ namespace DigitalRuby.FastLineRenderer
         }
 
         /// <summary>Keeps a copy, since the callers reuse one properties object for every line.</summary>
-        public bool AddLine(FastLineRendererProperties props, bool startCap, bool endCap)
+        public void AddLine(FastLineRendererProperties props, bool startCap, bool endCap)
         {
             _added.Add(new FastLineRendererProperties
             {
                 Start = props.Start, End = props.End, Radius = props.Radius, Color = props.Color,
                 GlowIntensityMultiplier = props.GlowIntensityMultiplier, GlowWidthMultiplier = props.GlowWidthMultiplier
             });
-            return true;
         }
 
         public void Apply()
