@@ -16,14 +16,18 @@ namespace UnityEngine
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-        public static float Max(float a, float b) { return a > b ? a : b; }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 
+        /// <summary>
+        /// Equal but for rounding: apart by at most a millionth of the larger size, or a millionth
+        /// where both are below 1 (so a value near zero counts as zero).
+        /// </summary>
         public static bool Approximately(float a, float b)
         {
-            return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8);
+            var size = Math.Max(1f, Math.Max(Abs(a), Abs(b)));
+            return Abs(a - b) <= 1e-6f * size;
         }
     }
 
@@ -43,17 +47,26 @@ namespace UnityEngine
         public float sqrMagnitude { get { return x * x + y * y; } }
         public static float SqrMagnitude(Vector2 v) { return v.sqrMagnitude; }
 
+        /// <summary>
+        /// The angle between the two directions in degrees, 0 to 180; 0 if either is the zero vector.
+        /// </summary>
         public static float Angle(Vector2 from, Vector2 to)
         {
-            var denominator = Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denominator < 1e-15) return 0f;
-            var dot = Math.Max(-1.0, Math.Min(1.0, (from.x * to.x + from.y * to.y) / denominator));
-            return (float)(Math.Acos(dot) * Mathf.Rad2Deg);
+            return Mathf.Abs(SignedAngle(from, to));
         }
 
+        /// <summary>
+        /// The angle, positive where the turn from the first direction to the second is anticlockwise.
+        /// </summary>
         public static float SignedAngle(Vector2 from, Vector2 to)
         {
-            return Angle(from, to) * Mathf.Sign(from.x * to.y - from.y * to.x);
+            if ((from.x == 0f && from.y == 0f) || (to.x == 0f && to.y == 0f))
+            {
+                return 0f;
+            }
+            var cross = (double)from.x * to.y - (double)from.y * to.x;
+            var dot = (double)from.x * to.x + (double)from.y * to.y;
+            return (float)(Math.Atan2(cross, dot) * Mathf.Rad2Deg);
         }
     }
 
