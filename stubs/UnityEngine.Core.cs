@@ -95,7 +95,7 @@ namespace UnityEngine
         public string tag { get; set; }
         public bool activeSelf { get { return _activeSelf; } }
 
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get { return _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); }
         }
@@ -136,12 +136,12 @@ namespace UnityEngine
             return GetComponent(typeof(T)) as T;
         }
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             return Components.FirstOrDefault(c => !c.Destroyed && type.IsInstanceOfType(c));
         }
 
-        public Component GetComponent(string type)
+        internal Component GetComponent(string type)
         {
             return Components.FirstOrDefault(c => !c.Destroyed && c.GetType().Name == type);
         }
@@ -321,7 +321,7 @@ namespace UnityEngine
             set { localPosition = _parent == null ? value : _parent.worldToLocalMatrix.MultiplyPoint3x4(value); }
         }
 
-        public Quaternion rotation
+        internal Quaternion rotation
         {
             get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
             set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
@@ -414,7 +414,7 @@ namespace UnityEngine
 
         /// <summary>Exceptions that scripts threw; each is logged and the frame goes on.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
-        public static bool IsPlaying { get; private set; }
+        static bool IsPlaying { get; set; }
         public static bool QuitRequested { get; internal set; }
 
         class Routine

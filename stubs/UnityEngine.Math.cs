@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
+        const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public static readonly float Epsilon = float.Epsilon;
@@ -16,7 +16,7 @@ namespace UnityEngine
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-        public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
+        internal static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 
@@ -44,7 +44,7 @@ namespace UnityEngine
         public static Vector2 left { get { return new Vector2(-1, 0); } }
         public static Vector2 right { get { return new Vector2(1, 0); } }
 
-        public float sqrMagnitude { get { return x * x + y * y; } }
+        float sqrMagnitude { get { return x * x + y * y; } }
         public static float SqrMagnitude(Vector2 v) { return v.sqrMagnitude; }
 
         /// <summary>
@@ -99,14 +99,14 @@ namespace UnityEngine
 
         public void Normalize() { this = normalized; }
 
-        public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
+        internal static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 
-        public static Vector3 Cross(Vector3 a, Vector3 b)
+        internal static Vector3 Cross(Vector3 a, Vector3 b)
         {
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         }
 
-        public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
+        internal static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
@@ -117,12 +117,11 @@ namespace UnityEngine
             return current + toTarget / distance * maxDistanceDelta;
         }
 
-        public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
-        public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
+        internal static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
+        internal static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-        public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static Vector3 operator *(float d, Vector3 a) { return a * d; }
         public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
@@ -135,12 +134,12 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
+        internal float x;
+        internal float y;
+        internal float z;
         public float w;
 
-        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        internal Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
         public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
 
@@ -158,11 +157,11 @@ namespace UnityEngine
             return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         }
 
-        public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
+        internal static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
-        public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+        internal static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        internal static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             var f = forward.normalized;
             if (f.sqrMagnitude < 1e-10f) return identity;
@@ -251,7 +250,7 @@ namespace UnityEngine
     {
         float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
 
-        public float this[int row, int column]
+        internal float this[int row, int column]
         {
             get
             {
@@ -275,12 +274,12 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 identity
+        internal static Matrix4x4 identity
         {
             get { return new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 }; }
         }
 
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+        internal static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             var m = identity;
             var columns = new[] { q * Vector3.right * s.x, q * Vector3.up * s.y, q * Vector3.forward * s.z, pos };
@@ -294,15 +293,15 @@ namespace UnityEngine
         }
 
         /// <summary>The inverse of TRS(pos, q, s): unscale, unrotate, untranslate.</summary>
-        public static Matrix4x4 InverseTRS(Vector3 pos, Quaternion q, Vector3 s)
+        internal static Matrix4x4 InverseTRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             var inverseScale = new Vector3(1f / s.x, 1f / s.y, 1f / s.z);
             return TRS(Vector3.zero, Quaternion.identity, inverseScale)
                    * TRS(Vector3.zero, Quaternion.Inverse(q), Vector3.one)
-                   * TRS(-pos, Quaternion.identity, Vector3.one);
+                   * TRS(pos * -1f, Quaternion.identity, Vector3.one);
         }
 
-        public Vector3 MultiplyPoint3x4(Vector3 p)
+        internal Vector3 MultiplyPoint3x4(Vector3 p)
         {
             return new Vector3(
                 m00 * p.x + m01 * p.y + m02 * p.z + m03,
@@ -310,7 +309,7 @@ namespace UnityEngine
                 m20 * p.x + m21 * p.y + m22 * p.z + m23);
         }
 
-        public Vector3 MultiplyVector(Vector3 v)
+        internal Vector3 MultiplyVector(Vector3 v)
         {
             return new Vector3(
                 m00 * v.x + m01 * v.y + m02 * v.z,
@@ -356,8 +355,8 @@ namespace UnityEngine
 
     public struct Plane
     {
-        public Vector3 normal;
-        public float distance;
+        Vector3 normal;
+        float distance;
 
         public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
         {
@@ -370,8 +369,8 @@ namespace UnityEngine
 
     public struct Ray
     {
-        public Vector3 origin;
-        public Vector3 direction;
+        internal Vector3 origin;
+        internal Vector3 direction;
 
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
     }

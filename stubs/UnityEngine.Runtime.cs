@@ -10,8 +10,8 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; private set; }
-        public static float time { get; private set; }
-        public static int frameCount { get; private set; }
+        internal static float time { get; private set; }
+        internal static int frameCount { get; private set; }
 
         internal static void Advance(float delta)
         {
