@@ -30,7 +30,10 @@ public static class SteamVR_Controller
     public static Device Input(int deviceIndex)
     {
         Device device;
-        if (!Devices.TryGetValue(deviceIndex, out device)) Devices[deviceIndex] = device = new Device();
+        if (!Devices.TryGetValue(deviceIndex, out device))
+        {
+            Devices[deviceIndex] = device = new Device();
+        }
         return device;
     }
 
@@ -52,7 +55,10 @@ public static class SteamVR_Controller
         /// <summary>Sets the buttons held (a mask) and the touchpad axis from the next frame on.</summary>
         public void SetState(ulong pressed, Vector2 touchpad)
         {
-            if (_stateFrame != Time.frameCount + 1) _previous = _state;
+            if (_stateFrame != Time.frameCount + 1)
+            {
+                _previous = _state;
+            }
             _state = pressed;
             _touchpad = touchpad;
             _stateFrame = Time.frameCount + 1;

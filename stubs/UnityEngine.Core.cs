@@ -27,7 +27,10 @@ namespace UnityEngine
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = !a, bNull = !b;
-            if (aNull || bNull) return aNull && bNull;
+            if (aNull || bNull)
+            {
+                return aNull && bNull;
+            }
             return ReferenceEquals(a, b);
         }
 
@@ -64,7 +67,10 @@ namespace UnityEngine
         static T FromClone<T>(T original, GameObject clone) where T : Object
         {
             EngineHost.Wake(clone);
-            if (original is GameObject) return clone as T;
+            if (original is GameObject)
+            {
+                return clone as T;
+            }
             return clone.GetComponent(original.GetType()) as T;
         }
     }
@@ -103,7 +109,10 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             _activeSelf = value;
-            if (value) EngineHost.Wake(this);
+            if (value)
+            {
+                EngineHost.Wake(this);
+            }
         }
 
         internal void SetActiveSelf(bool value)
@@ -164,7 +173,10 @@ namespace UnityEngine
             found.AddRange(go.Components.Where(c => !c.Destroyed).OfType<T>());
             foreach (Transform child in go.transform)
             {
-                if (child.gameObject.activeSelf) Collect(child.gameObject, found);
+                if (child.gameObject.activeSelf)
+                {
+                    Collect(child.gameObject, found);
+                }
             }
         }
 
@@ -226,7 +238,10 @@ namespace UnityEngine
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
-                    if (!field.IsInitOnly) field.SetValue(this, remap(field.GetValue(source)));
+                    if (!field.IsInitOnly)
+                    {
+                        field.SetValue(this, remap(field.GetValue(source)));
+                    }
                 }
             }
         }
@@ -289,10 +304,19 @@ namespace UnityEngine
             var worldPosition = position;
             var worldRotation = rotation;
             var worldScale = lossyScale;
-            if (_parent != null) _parent._children.Remove(this);
+            if (_parent != null)
+            {
+                _parent._children.Remove(this);
+            }
             _parent = newParent;
-            if (_parent != null) _parent._children.Add(this);
-            if (!worldPositionStays) return;
+            if (_parent != null)
+            {
+                _parent._children.Add(this);
+            }
+            if (!worldPositionStays)
+            {
+                return;
+            }
             position = worldPosition;
             rotation = worldRotation;
             var parentScale = _parent == null ? Vector3.one : _parent.lossyScale;
@@ -367,8 +391,14 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
             var turn = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = localRotation * turn;
-            else rotation = turn * rotation;
+            if (relativeTo == Space.Self)
+            {
+                localRotation = localRotation * turn;
+            }
+            else
+            {
+                rotation = turn * rotation;
+            }
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle)
@@ -446,7 +476,10 @@ namespace UnityEngine
         public static void MakeAsset(GameObject go)
         {
             go.IsAsset = true;
-            foreach (Transform child in go.transform) MakeAsset(child.gameObject);
+            foreach (Transform child in go.transform)
+            {
+                MakeAsset(child.gameObject);
+            }
         }
 
         /// <summary>Runs every Awake of the scene the host has built; from now on objects made
@@ -454,7 +487,10 @@ namespace UnityEngine
         public static void Begin()
         {
             IsPlaying = true;
-            foreach (var go in SceneObjects()) Wake(go);
+            foreach (var go in SceneObjects())
+            {
+                Wake(go);
+            }
         }
 
         public static void Reset()
@@ -462,7 +498,10 @@ namespace UnityEngine
             foreach (var go in Objects)
             {
                 go.Destroyed = true;
-                foreach (var c in go.Components) c.Destroyed = true;
+                foreach (var c in go.Components)
+                {
+                    c.Destroyed = true;
+                }
             }
             Objects.Clear();
             PendingDestroy.Clear();
@@ -492,7 +531,10 @@ namespace UnityEngine
                 Object mapped;
                 return obj != null && map.TryGetValue(obj, out mapped) ? mapped : value;
             };
-            foreach (var pair in pairs) pair.Value.CopyFrom(pair.Key, remap);
+            foreach (var pair in pairs)
+            {
+                pair.Value.CopyFrom(pair.Key, remap);
+            }
             return clone;
         }
 
@@ -522,10 +564,16 @@ namespace UnityEngine
         /// <summary>Runs Awake on the object's active behaviours that have not woken yet.</summary>
         internal static void Wake(GameObject go)
         {
-            if (!IsPlaying || go.IsAsset || !go.activeInHierarchy) return;
+            if (!IsPlaying || go.IsAsset || !go.activeInHierarchy)
+            {
+                return;
+            }
             foreach (var behaviour in go.GetComponentsInChildren<MonoBehaviour>())
             {
-                if (behaviour.Awoken) continue;
+                if (behaviour.Awoken)
+                {
+                    continue;
+                }
                 behaviour.Awoken = true;
                 Send(behaviour, "Awake");
             }
@@ -535,10 +583,15 @@ namespace UnityEngine
         {
             var key = type.FullName + "." + name;
             MethodInfo method;
-            if (Methods.TryGetValue(key, out method)) return method;
+            if (Methods.TryGetValue(key, out method))
+            {
+                return method;
+            }
             for (var t = type; t != null && method == null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                method = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic
+                            | BindingFlags.DeclaredOnly;
+                method = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
             }
             Methods[key] = method;
             return method;
@@ -547,7 +600,10 @@ namespace UnityEngine
         static void Send(MonoBehaviour behaviour, string message)
         {
             var method = FindMethod(behaviour.GetType(), message);
-            if (method == null) return;
+            if (method == null)
+            {
+                return;
+            }
             Guard(() => method.Invoke(behaviour, null));
         }
 
@@ -567,7 +623,10 @@ namespace UnityEngine
 
         internal static void StartCoroutine(MonoBehaviour owner, IEnumerator body)
         {
-            if (body.MoveNext()) Routines.Add(new Routine { Owner = owner, Body = body, Frame = Time.frameCount });
+            if (body.MoveNext())
+            {
+                Routines.Add(new Routine { Owner = owner, Body = body, Frame = Time.frameCount });
+            }
         }
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate)
@@ -587,7 +646,10 @@ namespace UnityEngine
 
         internal static void QueueDestroy(Object obj)
         {
-            if (obj) PendingDestroy.Add(obj);
+            if (obj)
+            {
+                PendingDestroy.Add(obj);
+            }
         }
 
         /// <summary>One frame: Start, Update, coroutines, invokes, LateUpdate, then destructions.</summary>
@@ -597,26 +659,51 @@ namespace UnityEngine
             var behaviours = SceneObjects().SelectMany(go => go.Components.OfType<MonoBehaviour>()).ToList();
             foreach (var b in behaviours.Where(b => b.isActiveAndEnabled && !b.Started))
             {
-                if (!b.Awoken) Wake(b.gameObject);
+                if (!b.Awoken)
+                {
+                    Wake(b.gameObject);
+                }
                 b.Started = true;
                 Send(b, "Start");
             }
-            foreach (var b in behaviours.Where(b => b.Started)) if (b.isActiveAndEnabled) Send(b, "Update");
+            foreach (var b in behaviours.Where(b => b.Started))
+            {
+                if (b.isActiveAndEnabled)
+                {
+                    Send(b, "Update");
+                }
+            }
             foreach (var routine in Routines.ToList())
             {
-                if (routine.Frame == Time.frameCount || !routine.Owner || !routine.Owner.gameObject.activeInHierarchy) continue;
+                if (routine.Frame == Time.frameCount || !routine.Owner
+                    || !routine.Owner.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
                 routine.Frame = Time.frameCount;
                 var more = false;
                 Guard(() => more = routine.Body.MoveNext());
-                if (!more) Routines.Remove(routine);
+                if (!more)
+                {
+                    Routines.Remove(routine);
+                }
             }
             foreach (var invoke in Invokes.ToList())
             {
-                if (!invoke.Owner || invoke.Next > Time.time || !Invokes.Contains(invoke)) continue;
+                if (!invoke.Owner || invoke.Next > Time.time || !Invokes.Contains(invoke))
+                {
+                    continue;
+                }
                 invoke.Next += invoke.Rate > 0 ? invoke.Rate : float.PositiveInfinity;
                 Guard(() => EngineHost.FindMethod(invoke.Owner.GetType(), invoke.Method).Invoke(invoke.Owner, null));
             }
-            foreach (var b in behaviours.Where(b => b.Started)) if (b.isActiveAndEnabled) Send(b, "LateUpdate");
+            foreach (var b in behaviours.Where(b => b.Started))
+            {
+                if (b.isActiveAndEnabled)
+                {
+                    Send(b, "LateUpdate");
+                }
+            }
             DestroyPending();
         }
 
@@ -636,7 +723,10 @@ namespace UnityEngine
                     component.Destroyed = true;
                     component.gameObject.Components.Remove(component);
                 }
-                else obj.Destroyed = true;
+                else
+                {
+                    obj.Destroyed = true;
+                }
             }
             PendingDestroy.Clear();
             Routines.RemoveAll(r => !r.Owner);
@@ -646,9 +736,15 @@ namespace UnityEngine
 
         static void MarkDestroyed(GameObject go)
         {
-            foreach (Transform child in go.transform) MarkDestroyed(child.gameObject);
+            foreach (Transform child in go.transform)
+            {
+                MarkDestroyed(child.gameObject);
+            }
             go.Destroyed = true;
-            foreach (var c in go.Components) c.Destroyed = true;
+            foreach (var c in go.Components)
+            {
+                c.Destroyed = true;
+            }
         }
     }
 }

@@ -143,7 +143,10 @@ namespace UnityEngine
         internal static Mesh UnitCube()
         {
             var corners = new List<Vector3>();
-            for (var i = 0; i < 8; i++) corners.Add(new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f));
+            for (var i = 0; i < 8; i++)
+            {
+                corners.Add(new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f));
+            }
             return new Mesh { name = "Cube", vertices = corners.ToArray() };
         }
     }
@@ -177,7 +180,10 @@ namespace UnityEngine
         {
             var matrix = transform.localToWorldMatrix;
             var points = LocalPoints().Select(matrix.MultiplyPoint3x4).ToList();
-            if (points.Count == 0) return -1;
+            if (points.Count == 0)
+            {
+                return -1;
+            }
             var min = points.Aggregate(Vector3.Min);
             var max = points.Aggregate(Vector3.Max);
             double near = 0, far = double.PositiveInfinity;
@@ -189,7 +195,10 @@ namespace UnityEngine
                 var hi = axis == 0 ? max.x : axis == 1 ? max.y : max.z;
                 if (Math.Abs(d) < 1e-12)
                 {
-                    if (o < lo || o > hi) return -1;
+                    if (o < lo || o > hi)
+                    {
+                        return -1;
+                    }
                     continue;
                 }
                 double t1 = (lo - o) / d, t2 = (hi - o) / d;
@@ -218,7 +227,10 @@ namespace UnityEngine
         internal override void OnAdded()
         {
             var filter = GetComponent<MeshFilter>();
-            if (filter != null) sharedMesh = filter.sharedMesh;
+            if (filter != null)
+            {
+                sharedMesh = filter.sharedMesh;
+            }
         }
 
         internal override IEnumerable<Vector3> LocalPoints()
@@ -239,7 +251,10 @@ namespace UnityEngine
                 foreach (var collider in go.Components.OfType<Collider>().Where(c => c.enabled && !c.Destroyed))
                 {
                     var distance = collider.Entry(ray);
-                    if (distance < 0 || distance >= best) continue;
+                    if (distance < 0 || distance >= best)
+                    {
+                        continue;
+                    }
                     best = distance;
                     hitInfo = new RaycastHit { collider = collider };
                 }
@@ -261,7 +276,10 @@ namespace UnityEngine
 
         public void Emit(int count)
         {
-            for (var i = 0; i < count; i++) _particles.Add(new Particle { startSize = 1f, startColor = Color.white });
+            for (var i = 0; i < count; i++)
+            {
+                _particles.Add(new Particle { startSize = 1f, startColor = Color.white });
+            }
         }
 
         public int GetParticles(Particle[] particles)

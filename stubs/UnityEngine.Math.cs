@@ -113,7 +113,10 @@ namespace UnityEngine
         {
             var toTarget = target - current;
             var distance = toTarget.magnitude;
-            if (distance <= maxDistanceDelta || distance == 0f) return target;
+            if (distance <= maxDistanceDelta || distance == 0f)
+            {
+                return target;
+            }
             return current + toTarget / distance * maxDistanceDelta;
         }
 
@@ -164,9 +167,15 @@ namespace UnityEngine
         internal static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             var f = forward.normalized;
-            if (f.sqrMagnitude < 1e-10f) return identity;
+            if (f.sqrMagnitude < 1e-10f)
+            {
+                return identity;
+            }
             var r = Vector3.Cross(upwards, f).normalized;
-            if (r.sqrMagnitude < 1e-10f) r = Vector3.Cross(Vector3.forward, f).normalized;
+            if (r.sqrMagnitude < 1e-10f)
+            {
+                r = Vector3.Cross(Vector3.forward, f).normalized;
+            }
             var u = Vector3.Cross(f, r);
             return FromBasis(r, u, f);
         }
@@ -225,7 +234,10 @@ namespace UnityEngine
         static float Wrap(double radians)
         {
             var degrees = (float)(radians * Mathf.Rad2Deg) % 360f;
-            if (degrees < 0) degrees += 360f;
+            if (degrees < 0)
+            {
+                degrees += 360f;
+            }
             return degrees >= 359.9999f ? 0f : degrees + 0f;
         }
 
@@ -321,8 +333,12 @@ namespace UnityEngine
         {
             var m = new Matrix4x4();
             for (var r = 0; r < 4; r++)
+            {
                 for (var c = 0; c < 4; c++)
+                {
                     m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
+                }
+            }
             return m;
         }
     }

@@ -89,16 +89,25 @@ namespace UnityEngine
         public static Object Load(string path)
         {
             var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".png");
-            if (!File.Exists(file)) return null;
+            if (!File.Exists(file))
+            {
+                return null;
+            }
             var header = new byte[24];
-            using (var stream = File.OpenRead(file)) stream.ReadExactly(header, 0, header.Length);
+            using (var stream = File.OpenRead(file))
+            {
+                stream.ReadExactly(header, 0, header.Length);
+            }
             return new Texture2D(BigEndian(header, 16), BigEndian(header, 20)) { name = Path.GetFileName(path) };
         }
 
         public static T Load<T>(string path) where T : Object
         {
             var texture = Load(path) as Texture2D;
-            if (texture == null || typeof(T) != typeof(Sprite)) return texture as T;
+            if (texture == null || typeof(T) != typeof(Sprite))
+            {
+                return texture as T;
+            }
             return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)) as T;
         }
 
