@@ -27,7 +27,9 @@ namespace DigitalRuby.FastLineRenderer
             _added.Clear();
         }
 
-        /// <summary>Keeps a copy, since the callers reuse one properties object for every line.</summary>
+        /// <summary>
+        /// Keeps a copy, since the callers reuse one properties object for every line.
+        /// </summary>
         public void AddLine(FastLineRendererProperties props, bool startCap, bool endCap)
         {
             _added.Add(new FastLineRendererProperties

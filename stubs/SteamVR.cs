@@ -49,10 +49,14 @@ public static class SteamVR_Controller
         int _stateFrame = -1;
         Vector2 _touchpad;
 
-        /// <summary>The durations of the pulses sent to this device, oldest first.</summary>
+        /// <summary>
+        /// The durations of the pulses sent to this device, oldest first.
+        /// </summary>
         public readonly List<ushort> HapticPulses = new List<ushort>();
 
-        /// <summary>Sets the buttons held (a mask) and the touchpad axis from the next frame on.</summary>
+        /// <summary>
+        /// Sets the buttons held (a mask) and the touchpad axis from the next frame on.
+        /// </summary>
         public void SetState(ulong pressed, Vector2 touchpad)
         {
             if (_stateFrame != Time.frameCount + 1)
@@ -86,7 +90,9 @@ public static class SteamVR_Controller
     }
 }
 
-/// <summary>A controller is connected while this is active and enabled.</summary>
+/// <summary>
+/// A controller is connected while this is active and enabled.
+/// </summary>
 public class SteamVR_TrackedObject : MonoBehaviour
 {
     public int index;

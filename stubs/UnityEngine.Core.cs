@@ -36,7 +36,9 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-        /// <summary>Takes effect at the end of the frame, as in the engine.</summary>
+        /// <summary>
+        /// Takes effect at the end of the frame, as in the engine.
+        /// </summary>
         public static void Destroy(Object obj)
         {
             EngineHost.QueueDestroy(obj);
@@ -160,7 +162,9 @@ namespace UnityEngine
             return GetComponentsInChildren<T>().FirstOrDefault();
         }
 
-        /// <summary>The object itself, then its active descendants, depth first.</summary>
+        /// <summary>
+        /// The object itself, then its active descendants, depth first.
+        /// </summary>
         public T[] GetComponentsInChildren<T>() where T : class
         {
             var found = new List<T>();
@@ -230,8 +234,10 @@ namespace UnityEngine
 
         internal virtual void OnAdded() { }
 
-        /// <summary>What Instantiate copies: the public fields, with references into the original
-        /// pointing at their clones.</summary>
+        /// <summary>
+        /// What Instantiate copies: the public fields, with references into the original
+        /// pointing at their clones.
+        /// </summary>
         internal virtual void CopyFrom(Component source, Func<object, object> remap)
         {
             for (var type = GetType(); type != typeof(Component); type = type.BaseType)
@@ -328,7 +334,9 @@ namespace UnityEngine
             return _children.ToList().GetEnumerator();
         }
 
-        /// <summary>A direct child by name, active or not.</summary>
+        /// <summary>
+        /// A direct child by name, active or not.
+        /// </summary>
         public Transform Find(string childName)
         {
             return _children.FirstOrDefault(c => !c.Destroyed && c.name == childName);
@@ -377,7 +385,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Along the object's own axes.</summary>
+        /// <summary>
+        /// Along the object's own axes.
+        /// </summary>
         public void Translate(Vector3 translation)
         {
             Translate(translation, Space.Self);
@@ -442,7 +452,9 @@ namespace UnityEngine
         static readonly List<Invoke> Invokes = new List<Invoke>();
         static readonly Dictionary<string, MethodInfo> Methods = new Dictionary<string, MethodInfo>();
 
-        /// <summary>Exceptions that scripts threw; each is logged and the frame goes on.</summary>
+        /// <summary>
+        /// Exceptions that scripts threw; each is logged and the frame goes on.
+        /// </summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
         static bool IsPlaying { get; set; }
         public static bool QuitRequested { get; internal set; }
@@ -472,7 +484,9 @@ namespace UnityEngine
             return Objects.Where(go => !go.Destroyed && !go.IsAsset).ToList();
         }
 
-        /// <summary>Takes a built object and its children out of the scene, as a prefab is.</summary>
+        /// <summary>
+        /// Takes a built object and its children out of the scene, as a prefab is.
+        /// </summary>
         public static void MakeAsset(GameObject go)
         {
             go.IsAsset = true;
@@ -482,8 +496,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs every Awake of the scene the host has built; from now on objects made
-        /// during play wake at once.</summary>
+        /// <summary>
+        /// Runs every Awake of the scene the host has built; from now on objects made
+        /// during play wake at once.
+        /// </summary>
         public static void Begin()
         {
             IsPlaying = true;
@@ -561,7 +577,9 @@ namespace UnityEngine
             return clone;
         }
 
-        /// <summary>Runs Awake on the object's active behaviours that have not woken yet.</summary>
+        /// <summary>
+        /// Runs Awake on the object's active behaviours that have not woken yet.
+        /// </summary>
         internal static void Wake(GameObject go)
         {
             if (!IsPlaying || go.IsAsset || !go.activeInHierarchy)
@@ -652,7 +670,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>One frame: Start, Update, coroutines, invokes, LateUpdate, then destructions.</summary>
+        /// <summary>
+        /// One frame: Start, Update, coroutines, invokes, LateUpdate, then destructions.
+        /// </summary>
         public static void Tick(float deltaTime)
         {
             Time.Advance(deltaTime);

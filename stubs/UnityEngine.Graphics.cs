@@ -95,7 +95,9 @@ namespace UnityEngine
             set { _sharedMaterial = value; _ownsMaterial = false; }
         }
 
-        /// <summary>The renderer's own copy of its shared material from the first read on.</summary>
+        /// <summary>
+        /// The renderer's own copy of its shared material from the first read on.
+        /// </summary>
         public Material material
         {
             get
@@ -134,7 +136,9 @@ namespace UnityEngine
     {
         public Vector3[] vertices = new Vector3[0];
 
-        /// <summary>Places each mesh's vertices by its matrix.</summary>
+        /// <summary>
+        /// Places each mesh's vertices by its matrix.
+        /// </summary>
         public void CombineMeshes(CombineInstance[] combine)
         {
             vertices = combine.SelectMany(c => c.mesh.vertices.Select(v => c.transform.MultiplyPoint3x4(v))).ToArray();
@@ -174,8 +178,10 @@ namespace UnityEngine
 
         internal abstract IEnumerable<Vector3> LocalPoints();
 
-        /// <summary>Where the ray enters the collider's world bounds, or -1 if it misses them or
-        /// starts inside them.</summary>
+        /// <summary>
+        /// Where the ray enters the collider's world bounds, or -1 if it misses them or
+        /// starts inside them.
+        /// </summary>
         internal float Entry(Ray ray)
         {
             var matrix = transform.localToWorldMatrix;
@@ -209,7 +215,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Its object's unit cube.</summary>
+    /// <summary>
+    /// Its object's unit cube.
+    /// </summary>
     public class BoxCollider : Collider
     {
         internal override IEnumerable<Vector3> LocalPoints()
@@ -241,7 +249,9 @@ namespace UnityEngine
 
     public static class Physics
     {
-        /// <summary>The nearest enabled collider on an active object that the ray crosses.</summary>
+        /// <summary>
+        /// The nearest enabled collider on an active object that the ray crosses.
+        /// </summary>
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = new RaycastHit();

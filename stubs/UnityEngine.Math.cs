@@ -154,7 +154,9 @@ namespace UnityEngine
             return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
         }
 
-        /// <summary>Rotates about z, then x, then y, as the engine does.</summary>
+        /// <summary>
+        /// Rotates about z, then x, then y, as the engine does.
+        /// </summary>
         public static Quaternion Euler(float x, float y, float z)
         {
             return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
@@ -257,7 +259,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A 4x4 matrix for column vectors, row-major indexed as this[row, column].</summary>
+    /// <summary>
+    /// A 4x4 matrix for column vectors, row-major indexed as this[row, column].
+    /// </summary>
     public struct Matrix4x4
     {
         float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
@@ -304,7 +308,9 @@ namespace UnityEngine
             return m;
         }
 
-        /// <summary>The inverse of TRS(pos, q, s): unscale, unrotate, untranslate.</summary>
+        /// <summary>
+        /// The inverse of TRS(pos, q, s): unscale, unrotate, untranslate.
+        /// </summary>
         internal static Matrix4x4 InverseTRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             var inverseScale = new Vector3(1f / s.x, 1f / s.y, 1f / s.z);

@@ -33,7 +33,9 @@ namespace UnityEngine
         A, B, C, D, E, F, G, N, P, Q, R, S, T, V, W, X, Z, Escape, Equals, Minus, KeypadPlus, KeypadMinus
     }
 
-    /// <summary>The host sets each frame's held keys, buttons and axes before it ticks.</summary>
+    /// <summary>
+    /// The host sets each frame's held keys, buttons and axes before it ticks.
+    /// </summary>
     public static class Input
     {
         static HashSet<KeyCode> _held = new HashSet<KeyCode>();
@@ -155,7 +157,9 @@ namespace UnityEngine
 
 namespace UnityEngine.Assertions
 {
-    /// <summary>Imported by the scripts, never called.</summary>
+    /// <summary>
+    /// Imported by the scripts, never called.
+    /// </summary>
     public static class Assert
     {
     }
