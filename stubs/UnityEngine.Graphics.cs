@@ -1,5 +1,6 @@
-// Stand-in for the engine's (Unity's) rendering, physics and UI components. Nothing is drawn: what
-// only a renderer would read is kept as plain values that the host can read back.
+// Stand-in for the engine's (Unity's) rendering, physics and UI components, and for TextMesh Pro's
+// text (TMPro). Nothing is drawn: what only a renderer would read is kept as plain values that the
+// host can read back.
 using System;
 using System.Collections.Generic;
 using System.Linq;
