@@ -27,15 +27,16 @@ namespace DigitalRuby.FastLineRenderer
             _added.Clear();
         }
 
-        /// <summary>Keeps a copy, since the callers reuse one properties object for every line.</summary>
-        public bool AddLine(FastLineRendererProperties props, bool startCap = false, bool endCap = false)
+        /// <summary>
+        /// Keeps a copy, since the callers reuse one properties object for every line.
+        /// </summary>
+        public void AddLine(FastLineRendererProperties props, bool startCap, bool endCap)
         {
             _added.Add(new FastLineRendererProperties
             {
                 Start = props.Start, End = props.End, Radius = props.Radius, Color = props.Color,
                 GlowIntensityMultiplier = props.GlowIntensityMultiplier, GlowWidthMultiplier = props.GlowWidthMultiplier
             });
-            return true;
         }
 
         public void Apply()

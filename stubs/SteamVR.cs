@@ -30,7 +30,10 @@ public static class SteamVR_Controller
     public static Device Input(int deviceIndex)
     {
         Device device;
-        if (!Devices.TryGetValue(deviceIndex, out device)) Devices[deviceIndex] = device = new Device();
+        if (!Devices.TryGetValue(deviceIndex, out device))
+        {
+            Devices[deviceIndex] = device = new Device();
+        }
         return device;
     }
 
@@ -46,13 +49,20 @@ public static class SteamVR_Controller
         int _stateFrame = -1;
         Vector2 _touchpad;
 
-        /// <summary>The durations of the pulses sent to this device, oldest first.</summary>
+        /// <summary>
+        /// The durations of the pulses sent to this device, oldest first.
+        /// </summary>
         public readonly List<ushort> HapticPulses = new List<ushort>();
 
-        /// <summary>Sets the buttons held (a mask) and the touchpad axis from the next frame on.</summary>
+        /// <summary>
+        /// Sets the buttons held (a mask) and the touchpad axis from the next frame on.
+        /// </summary>
         public void SetState(ulong pressed, Vector2 touchpad)
         {
-            if (_stateFrame != Time.frameCount + 1) _previous = _state;
+            if (_stateFrame != Time.frameCount + 1)
+            {
+                _previous = _state;
+            }
             _state = pressed;
             _touchpad = touchpad;
             _stateFrame = Time.frameCount + 1;
@@ -68,19 +78,21 @@ public static class SteamVR_Controller
             return _stateFrame == Time.frameCount && (_state & ~_previous & buttonMask) != 0;
         }
 
-        public Vector2 GetAxis(EVRButtonId buttonId = EVRButtonId.k_EButton_Axis0)
+        public Vector2 GetAxis(EVRButtonId buttonId)
         {
             return buttonId == EVRButtonId.k_EButton_Axis0 ? _touchpad : Vector2.zero;
         }
 
-        public void TriggerHapticPulse(ushort durationMicroSec = 500, EVRButtonId buttonId = EVRButtonId.k_EButton_Axis0)
+        public void TriggerHapticPulse(ushort durationMicroSec, EVRButtonId buttonId)
         {
             HapticPulses.Add(durationMicroSec);
         }
     }
 }
 
-/// <summary>A controller is connected while this is active and enabled.</summary>
+/// <summary>
+/// A controller is connected while this is active and enabled.
+/// </summary>
 public class SteamVR_TrackedObject : MonoBehaviour
 {
     public int index;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -28,13 +27,18 @@ namespace UnityEngine
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = !a, bNull = !b;
-            if (aNull || bNull) return aNull && bNull;
+            if (aNull || bNull)
+            {
+                return aNull && bNull;
+            }
             return ReferenceEquals(a, b);
         }
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-        /// <summary>Takes effect at the end of the frame, as in the engine.</summary>
+        /// <summary>
+        /// Takes effect at the end of the frame, as in the engine.
+        /// </summary>
         public static void Destroy(Object obj)
         {
             EngineHost.QueueDestroy(obj);
@@ -65,11 +69,12 @@ namespace UnityEngine
         static T FromClone<T>(T original, GameObject clone) where T : Object
         {
             EngineHost.Wake(clone);
-            if (original is GameObject) return clone as T;
+            if (original is GameObject)
+            {
+                return clone as T;
+            }
             return clone.GetComponent(original.GetType()) as T;
         }
-
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
     }
 
     public enum PrimitiveType { Cube }
@@ -98,7 +103,7 @@ namespace UnityEngine
         public string tag { get; set; }
         public bool activeSelf { get { return _activeSelf; } }
 
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get { return _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); }
         }
@@ -106,7 +111,10 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             _activeSelf = value;
-            if (value) EngineHost.Wake(this);
+            if (value)
+            {
+                EngineHost.Wake(this);
+            }
         }
 
         internal void SetActiveSelf(bool value)
@@ -139,12 +147,12 @@ namespace UnityEngine
             return GetComponent(typeof(T)) as T;
         }
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             return Components.FirstOrDefault(c => !c.Destroyed && type.IsInstanceOfType(c));
         }
 
-        public Component GetComponent(string type)
+        internal Component GetComponent(string type)
         {
             return Components.FirstOrDefault(c => !c.Destroyed && c.GetType().Name == type);
         }
@@ -154,7 +162,9 @@ namespace UnityEngine
             return GetComponentsInChildren<T>().FirstOrDefault();
         }
 
-        /// <summary>The object itself, then its active descendants, depth first.</summary>
+        /// <summary>
+        /// The object itself, then its active descendants, depth first.
+        /// </summary>
         public T[] GetComponentsInChildren<T>() where T : class
         {
             var found = new List<T>();
@@ -167,7 +177,10 @@ namespace UnityEngine
             found.AddRange(go.Components.Where(c => !c.Destroyed).OfType<T>());
             foreach (Transform child in go.transform)
             {
-                if (child.gameObject.activeSelf) Collect(child.gameObject, found);
+                if (child.gameObject.activeSelf)
+                {
+                    Collect(child.gameObject, found);
+                }
             }
         }
 
@@ -207,7 +220,6 @@ namespace UnityEngine
         public string tag
         {
             get { return Owner.tag; }
-            set { Owner.tag = value; }
         }
 
         public override string name
@@ -218,20 +230,24 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : class { return Owner.GetComponent<T>(); }
         public Component GetComponent(string type) { return Owner.GetComponent(type); }
-        public T GetComponentInChildren<T>() where T : class { return Owner.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : class { return Owner.GetComponentsInChildren<T>(); }
 
         internal virtual void OnAdded() { }
 
-        /// <summary>What Instantiate copies: the public fields, with references into the original
-        /// pointing at their clones.</summary>
+        /// <summary>
+        /// What Instantiate copies: the public fields, with references into the original
+        /// pointing at their clones.
+        /// </summary>
         internal virtual void CopyFrom(Component source, Func<object, object> remap)
         {
             for (var type = GetType(); type != typeof(Component); type = type.BaseType)
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
-                    if (!field.IsInitOnly) field.SetValue(this, remap(field.GetValue(source)));
+                    if (!field.IsInitOnly)
+                    {
+                        field.SetValue(this, remap(field.GetValue(source)));
+                    }
                 }
             }
         }
@@ -294,10 +310,19 @@ namespace UnityEngine
             var worldPosition = position;
             var worldRotation = rotation;
             var worldScale = lossyScale;
-            if (_parent != null) _parent._children.Remove(this);
+            if (_parent != null)
+            {
+                _parent._children.Remove(this);
+            }
             _parent = newParent;
-            if (_parent != null) _parent._children.Add(this);
-            if (!worldPositionStays) return;
+            if (_parent != null)
+            {
+                _parent._children.Add(this);
+            }
+            if (!worldPositionStays)
+            {
+                return;
+            }
             position = worldPosition;
             rotation = worldRotation;
             var parentScale = _parent == null ? Vector3.one : _parent.lossyScale;
@@ -309,7 +334,9 @@ namespace UnityEngine
             return _children.ToList().GetEnumerator();
         }
 
-        /// <summary>A direct child by name, active or not.</summary>
+        /// <summary>
+        /// A direct child by name, active or not.
+        /// </summary>
         public Transform Find(string childName)
         {
             return _children.FirstOrDefault(c => !c.Destroyed && c.name == childName);
@@ -326,7 +353,7 @@ namespace UnityEngine
             set { localPosition = _parent == null ? value : _parent.worldToLocalMatrix.MultiplyPoint3x4(value); }
         }
 
-        public Quaternion rotation
+        internal Quaternion rotation
         {
             get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
             set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
@@ -335,7 +362,6 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
         }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -359,7 +385,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Along the object's own axes.</summary>
+        /// <summary>
+        /// Along the object's own axes.
+        /// </summary>
         public void Translate(Vector3 translation)
         {
             Translate(translation, Space.Self);
@@ -373,8 +401,14 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
             var turn = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = localRotation * turn;
-            else rotation = turn * rotation;
+            if (relativeTo == Space.Self)
+            {
+                localRotation = localRotation * turn;
+            }
+            else
+            {
+                rotation = turn * rotation;
+            }
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle)
@@ -418,9 +452,11 @@ namespace UnityEngine
         static readonly List<Invoke> Invokes = new List<Invoke>();
         static readonly Dictionary<string, MethodInfo> Methods = new Dictionary<string, MethodInfo>();
 
-        /// <summary>Exceptions that scripts threw; each is logged and the frame goes on.</summary>
+        /// <summary>
+        /// Exceptions that scripts threw; each is logged and the frame goes on.
+        /// </summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
-        public static bool IsPlaying { get; private set; }
+        static bool IsPlaying { get; set; }
         public static bool QuitRequested { get; internal set; }
 
         class Routine
@@ -448,19 +484,29 @@ namespace UnityEngine
             return Objects.Where(go => !go.Destroyed && !go.IsAsset).ToList();
         }
 
-        /// <summary>Takes a built object and its children out of the scene, as a prefab is.</summary>
+        /// <summary>
+        /// Takes a built object and its children out of the scene, as a prefab is.
+        /// </summary>
         public static void MakeAsset(GameObject go)
         {
             go.IsAsset = true;
-            foreach (Transform child in go.transform) MakeAsset(child.gameObject);
+            foreach (Transform child in go.transform)
+            {
+                MakeAsset(child.gameObject);
+            }
         }
 
-        /// <summary>Runs every Awake of the scene the host has built; from now on objects made
-        /// during play wake at once.</summary>
+        /// <summary>
+        /// Runs every Awake of the scene the host has built; from now on objects made
+        /// during play wake at once.
+        /// </summary>
         public static void Begin()
         {
             IsPlaying = true;
-            foreach (var go in SceneObjects()) Wake(go);
+            foreach (var go in SceneObjects())
+            {
+                Wake(go);
+            }
         }
 
         public static void Reset()
@@ -468,7 +514,10 @@ namespace UnityEngine
             foreach (var go in Objects)
             {
                 go.Destroyed = true;
-                foreach (var c in go.Components) c.Destroyed = true;
+                foreach (var c in go.Components)
+                {
+                    c.Destroyed = true;
+                }
             }
             Objects.Clear();
             PendingDestroy.Clear();
@@ -483,9 +532,7 @@ namespace UnityEngine
 
         internal static Component Create(Type type)
         {
-            return type.GetConstructor(Type.EmptyTypes) != null
-                ? (Component)Activator.CreateInstance(type)
-                : (Component)RuntimeHelpers.GetUninitializedObject(type);
+            return (Component)Activator.CreateInstance(type);
         }
 
         internal static GameObject Clone(GameObject original)
@@ -500,7 +547,10 @@ namespace UnityEngine
                 Object mapped;
                 return obj != null && map.TryGetValue(obj, out mapped) ? mapped : value;
             };
-            foreach (var pair in pairs) pair.Value.CopyFrom(pair.Key, remap);
+            foreach (var pair in pairs)
+            {
+                pair.Value.CopyFrom(pair.Key, remap);
+            }
             return clone;
         }
 
@@ -527,13 +577,21 @@ namespace UnityEngine
             return clone;
         }
 
-        /// <summary>Runs Awake on the object's active behaviours that have not woken yet.</summary>
+        /// <summary>
+        /// Runs Awake on the object's active behaviours that have not woken yet.
+        /// </summary>
         internal static void Wake(GameObject go)
         {
-            if (!IsPlaying || go.IsAsset || !go.activeInHierarchy) return;
+            if (!IsPlaying || go.IsAsset || !go.activeInHierarchy)
+            {
+                return;
+            }
             foreach (var behaviour in go.GetComponentsInChildren<MonoBehaviour>())
             {
-                if (behaviour.Awoken) continue;
+                if (behaviour.Awoken)
+                {
+                    continue;
+                }
                 behaviour.Awoken = true;
                 Send(behaviour, "Awake");
             }
@@ -543,10 +601,15 @@ namespace UnityEngine
         {
             var key = type.FullName + "." + name;
             MethodInfo method;
-            if (Methods.TryGetValue(key, out method)) return method;
+            if (Methods.TryGetValue(key, out method))
+            {
+                return method;
+            }
             for (var t = type; t != null && method == null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                method = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic
+                            | BindingFlags.DeclaredOnly;
+                method = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
             }
             Methods[key] = method;
             return method;
@@ -555,7 +618,10 @@ namespace UnityEngine
         static void Send(MonoBehaviour behaviour, string message)
         {
             var method = FindMethod(behaviour.GetType(), message);
-            if (method == null) return;
+            if (method == null)
+            {
+                return;
+            }
             Guard(() => method.Invoke(behaviour, null));
         }
 
@@ -575,7 +641,10 @@ namespace UnityEngine
 
         internal static void StartCoroutine(MonoBehaviour owner, IEnumerator body)
         {
-            if (body.MoveNext()) Routines.Add(new Routine { Owner = owner, Body = body, Frame = Time.frameCount });
+            if (body.MoveNext())
+            {
+                Routines.Add(new Routine { Owner = owner, Body = body, Frame = Time.frameCount });
+            }
         }
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate)
@@ -595,36 +664,66 @@ namespace UnityEngine
 
         internal static void QueueDestroy(Object obj)
         {
-            if (obj) PendingDestroy.Add(obj);
+            if (obj)
+            {
+                PendingDestroy.Add(obj);
+            }
         }
 
-        /// <summary>One frame: Start, Update, coroutines, invokes, LateUpdate, then destructions.</summary>
+        /// <summary>
+        /// One frame: Start, Update, coroutines, invokes, LateUpdate, then destructions.
+        /// </summary>
         public static void Tick(float deltaTime)
         {
             Time.Advance(deltaTime);
             var behaviours = SceneObjects().SelectMany(go => go.Components.OfType<MonoBehaviour>()).ToList();
             foreach (var b in behaviours.Where(b => b.isActiveAndEnabled && !b.Started))
             {
-                if (!b.Awoken) Wake(b.gameObject);
+                if (!b.Awoken)
+                {
+                    Wake(b.gameObject);
+                }
                 b.Started = true;
                 Send(b, "Start");
             }
-            foreach (var b in behaviours.Where(b => b.Started)) if (b.isActiveAndEnabled) Send(b, "Update");
+            foreach (var b in behaviours.Where(b => b.Started))
+            {
+                if (b.isActiveAndEnabled)
+                {
+                    Send(b, "Update");
+                }
+            }
             foreach (var routine in Routines.ToList())
             {
-                if (routine.Frame == Time.frameCount || !routine.Owner || !routine.Owner.gameObject.activeInHierarchy) continue;
+                if (routine.Frame == Time.frameCount || !routine.Owner
+                    || !routine.Owner.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
                 routine.Frame = Time.frameCount;
                 var more = false;
                 Guard(() => more = routine.Body.MoveNext());
-                if (!more) Routines.Remove(routine);
+                if (!more)
+                {
+                    Routines.Remove(routine);
+                }
             }
             foreach (var invoke in Invokes.ToList())
             {
-                if (!invoke.Owner || invoke.Next > Time.time || !Invokes.Contains(invoke)) continue;
+                if (!invoke.Owner || invoke.Next > Time.time || !Invokes.Contains(invoke))
+                {
+                    continue;
+                }
                 invoke.Next += invoke.Rate > 0 ? invoke.Rate : float.PositiveInfinity;
                 Guard(() => EngineHost.FindMethod(invoke.Owner.GetType(), invoke.Method).Invoke(invoke.Owner, null));
             }
-            foreach (var b in behaviours.Where(b => b.Started)) if (b.isActiveAndEnabled) Send(b, "LateUpdate");
+            foreach (var b in behaviours.Where(b => b.Started))
+            {
+                if (b.isActiveAndEnabled)
+                {
+                    Send(b, "LateUpdate");
+                }
+            }
             DestroyPending();
         }
 
@@ -644,7 +743,10 @@ namespace UnityEngine
                     component.Destroyed = true;
                     component.gameObject.Components.Remove(component);
                 }
-                else obj.Destroyed = true;
+                else
+                {
+                    obj.Destroyed = true;
+                }
             }
             PendingDestroy.Clear();
             Routines.RemoveAll(r => !r.Owner);
@@ -654,9 +756,15 @@ namespace UnityEngine
 
         static void MarkDestroyed(GameObject go)
         {
-            foreach (Transform child in go.transform) MarkDestroyed(child.gameObject);
+            foreach (Transform child in go.transform)
+            {
+                MarkDestroyed(child.gameObject);
+            }
             go.Destroyed = true;
-            foreach (var c in go.Components) c.Destroyed = true;
+            foreach (var c in go.Components)
+            {
+                c.Destroyed = true;
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for the engine's (Unity's) rendering, physics and UI components. Nothing is drawn: what
-// only a renderer would read is kept as plain values that the host can read back.
+// Stand-in for the engine's (Unity's) rendering, physics and UI components, and for TextMesh Pro's
+// text (TMPro). Nothing is drawn: what only a renderer would read is kept as plain values that the
+// host can read back.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,19 +48,16 @@ namespace UnityEngine
         readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
         readonly HashSet<string> _keywords = new HashSet<string>();
 
-        public Shader shader;
         public int renderQueue = -1;
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             color = Color.white;
         }
 
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
             renderQueue = source.renderQueue;
             _floats = new Dictionary<string, float>(source._floats);
             _colors = new Dictionary<string, Color>(source._colors);
@@ -98,7 +96,9 @@ namespace UnityEngine
             set { _sharedMaterial = value; _ownsMaterial = false; }
         }
 
-        /// <summary>The renderer's own copy of its shared material from the first read on.</summary>
+        /// <summary>
+        /// The renderer's own copy of its shared material from the first read on.
+        /// </summary>
         public Material material
         {
             get
@@ -137,7 +137,9 @@ namespace UnityEngine
     {
         public Vector3[] vertices = new Vector3[0];
 
-        /// <summary>Places each mesh's vertices by its matrix.</summary>
+        /// <summary>
+        /// Places each mesh's vertices by its matrix.
+        /// </summary>
         public void CombineMeshes(CombineInstance[] combine)
         {
             vertices = combine.SelectMany(c => c.mesh.vertices.Select(v => c.transform.MultiplyPoint3x4(v))).ToArray();
@@ -146,7 +148,10 @@ namespace UnityEngine
         internal static Mesh UnitCube()
         {
             var corners = new List<Vector3>();
-            for (var i = 0; i < 8; i++) corners.Add(new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f));
+            for (var i = 0; i < 8; i++)
+            {
+                corners.Add(new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f));
+            }
             return new Mesh { name = "Cube", vertices = corners.ToArray() };
         }
     }
@@ -174,13 +179,18 @@ namespace UnityEngine
 
         internal abstract IEnumerable<Vector3> LocalPoints();
 
-        /// <summary>Where the ray enters the collider's world bounds, or -1 if it misses them or
-        /// starts inside them.</summary>
+        /// <summary>
+        /// Where the ray enters the collider's world bounds, or -1 if it misses them or
+        /// starts inside them.
+        /// </summary>
         internal float Entry(Ray ray)
         {
             var matrix = transform.localToWorldMatrix;
             var points = LocalPoints().Select(matrix.MultiplyPoint3x4).ToList();
-            if (points.Count == 0) return -1;
+            if (points.Count == 0)
+            {
+                return -1;
+            }
             var min = points.Aggregate(Vector3.Min);
             var max = points.Aggregate(Vector3.Max);
             double near = 0, far = double.PositiveInfinity;
@@ -192,7 +202,10 @@ namespace UnityEngine
                 var hi = axis == 0 ? max.x : axis == 1 ? max.y : max.z;
                 if (Math.Abs(d) < 1e-12)
                 {
-                    if (o < lo || o > hi) return -1;
+                    if (o < lo || o > hi)
+                    {
+                        return -1;
+                    }
                     continue;
                 }
                 double t1 = (lo - o) / d, t2 = (hi - o) / d;
@@ -203,7 +216,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Its object's unit cube.</summary>
+    /// <summary>
+    /// Its object's unit cube.
+    /// </summary>
     public class BoxCollider : Collider
     {
         internal override IEnumerable<Vector3> LocalPoints()
@@ -221,7 +236,10 @@ namespace UnityEngine
         internal override void OnAdded()
         {
             var filter = GetComponent<MeshFilter>();
-            if (filter != null) sharedMesh = filter.sharedMesh;
+            if (filter != null)
+            {
+                sharedMesh = filter.sharedMesh;
+            }
         }
 
         internal override IEnumerable<Vector3> LocalPoints()
@@ -232,7 +250,9 @@ namespace UnityEngine
 
     public static class Physics
     {
-        /// <summary>The nearest enabled collider on an active object that the ray crosses.</summary>
+        /// <summary>
+        /// The nearest enabled collider on an active object that the ray crosses.
+        /// </summary>
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = new RaycastHit();
@@ -242,9 +262,12 @@ namespace UnityEngine
                 foreach (var collider in go.Components.OfType<Collider>().Where(c => c.enabled && !c.Destroyed))
                 {
                     var distance = collider.Entry(ray);
-                    if (distance < 0 || distance >= best) continue;
+                    if (distance < 0 || distance >= best)
+                    {
+                        continue;
+                    }
                     best = distance;
-                    hitInfo = new RaycastHit { collider = collider, distance = distance, point = ray.origin + ray.direction * distance };
+                    hitInfo = new RaycastHit { collider = collider };
                 }
             }
             return hitInfo.collider != null;
@@ -264,7 +287,10 @@ namespace UnityEngine
 
         public void Emit(int count)
         {
-            for (var i = 0; i < count; i++) _particles.Add(new Particle { startSize = 1f, startColor = Color.white });
+            for (var i = 0; i < count; i++)
+            {
+                _particles.Add(new Particle { startSize = 1f, startColor = Color.white });
+            }
         }
 
         public int GetParticles(Particle[] particles)
@@ -301,7 +327,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine.UI

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
+        const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public static readonly float Epsilon = float.Epsilon;
@@ -16,15 +16,18 @@ namespace UnityEngine
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-        public static float Min(float a, float b) { return a < b ? a : b; }
-        public static float Max(float a, float b) { return a > b ? a : b; }
-        public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
+        internal static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 
+        /// <summary>
+        /// Equal but for rounding: apart by at most a millionth of the larger size, or a millionth
+        /// where both are below 1 (so a value near zero counts as zero).
+        /// </summary>
         public static bool Approximately(float a, float b)
         {
-            return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8);
+            var size = Math.Max(1f, Math.Max(Abs(a), Abs(b)));
+            return Abs(a - b) <= 1e-6f * size;
         }
     }
 
@@ -41,26 +44,29 @@ namespace UnityEngine
         public static Vector2 left { get { return new Vector2(-1, 0); } }
         public static Vector2 right { get { return new Vector2(1, 0); } }
 
-        public float sqrMagnitude { get { return x * x + y * y; } }
+        float sqrMagnitude { get { return x * x + y * y; } }
         public static float SqrMagnitude(Vector2 v) { return v.sqrMagnitude; }
 
+        /// <summary>
+        /// The angle between the two directions in degrees, 0 to 180; 0 if either is the zero vector.
+        /// </summary>
         public static float Angle(Vector2 from, Vector2 to)
         {
-            var denominator = Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denominator < 1e-15) return 0f;
-            var dot = Math.Max(-1.0, Math.Min(1.0, (from.x * to.x + from.y * to.y) / denominator));
-            return (float)(Math.Acos(dot) * Mathf.Rad2Deg);
+            return Mathf.Abs(SignedAngle(from, to));
         }
 
+        /// <summary>
+        /// The angle, positive where the turn from the first direction to the second is anticlockwise.
+        /// </summary>
         public static float SignedAngle(Vector2 from, Vector2 to)
         {
-            return Angle(from, to) * Mathf.Sign(from.x * to.y - from.y * to.x);
-        }
-
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
+            if ((from.x == 0f && from.y == 0f) || (to.x == 0f && to.y == 0f))
+            {
+                return 0f;
+            }
+            var cross = (double)from.x * to.y - (double)from.y * to.x;
+            var dot = (double)from.x * to.x + (double)from.y * to.y;
+            return (float)(Math.Atan2(cross, dot) * Mathf.Rad2Deg);
         }
     }
 
@@ -93,37 +99,35 @@ namespace UnityEngine
 
         public void Normalize() { this = normalized; }
 
-        public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
+        internal static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 
-        public static Vector3 Cross(Vector3 a, Vector3 b)
+        internal static Vector3 Cross(Vector3 a, Vector3 b)
         {
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         }
 
-        public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
+        internal static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
         {
             var toTarget = target - current;
             var distance = toTarget.magnitude;
-            if (distance <= maxDistanceDelta || distance == 0f) return target;
+            if (distance <= maxDistanceDelta || distance == 0f)
+            {
+                return target;
+            }
             return current + toTarget / distance * maxDistanceDelta;
         }
 
-        public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
-        public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
+        internal static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
+        internal static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-        public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static Vector3 operator *(float d, Vector3 a) { return a * d; }
         public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-        public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 1e-10f; }
-        public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
-        public override bool Equals(object other) { return other is Vector3 && this == (Vector3)other; }
-        public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
 
         public override string ToString()
         {
@@ -133,12 +137,12 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
+        internal float x;
+        internal float y;
+        internal float z;
         public float w;
 
-        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        internal Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
         public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
 
@@ -150,22 +154,30 @@ namespace UnityEngine
             return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
         }
 
-        /// <summary>Rotates about z, then x, then y, as the engine does.</summary>
+        /// <summary>
+        /// Rotates about z, then x, then y, as the engine does.
+        /// </summary>
         public static Quaternion Euler(float x, float y, float z)
         {
             return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         }
 
-        public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
+        internal static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
-        public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+        internal static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        internal static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             var f = forward.normalized;
-            if (f.sqrMagnitude < 1e-10f) return identity;
+            if (f.sqrMagnitude < 1e-10f)
+            {
+                return identity;
+            }
             var r = Vector3.Cross(upwards, f).normalized;
-            if (r.sqrMagnitude < 1e-10f) r = Vector3.Cross(Vector3.forward, f).normalized;
+            if (r.sqrMagnitude < 1e-10f)
+            {
+                r = Vector3.Cross(Vector3.forward, f).normalized;
+            }
             var u = Vector3.Cross(f, r);
             return FromBasis(r, u, f);
         }
@@ -219,13 +231,15 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
-            set { this = Euler(value); }
         }
 
         static float Wrap(double radians)
         {
             var degrees = (float)(radians * Mathf.Rad2Deg) % 360f;
-            if (degrees < 0) degrees += 360f;
+            if (degrees < 0)
+            {
+                degrees += 360f;
+            }
             return degrees >= 359.9999f ? 0f : degrees + 0f;
         }
 
@@ -243,19 +257,16 @@ namespace UnityEngine
             var t = 2 * Vector3.Cross(new Vector3(q.x, q.y, q.z), v);
             return v + q.w * t + Vector3.Cross(new Vector3(q.x, q.y, q.z), t);
         }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
-        }
     }
 
-    /// <summary>A 4x4 matrix for column vectors, row-major indexed as this[row, column].</summary>
+    /// <summary>
+    /// A 4x4 matrix for column vectors, row-major indexed as this[row, column].
+    /// </summary>
     public struct Matrix4x4
     {
         float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
 
-        public float this[int row, int column]
+        internal float this[int row, int column]
         {
             get
             {
@@ -279,12 +290,12 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 identity
+        internal static Matrix4x4 identity
         {
             get { return new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 }; }
         }
 
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+        internal static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             var m = identity;
             var columns = new[] { q * Vector3.right * s.x, q * Vector3.up * s.y, q * Vector3.forward * s.z, pos };
@@ -297,16 +308,18 @@ namespace UnityEngine
             return m;
         }
 
-        /// <summary>The inverse of TRS(pos, q, s): unscale, unrotate, untranslate.</summary>
-        public static Matrix4x4 InverseTRS(Vector3 pos, Quaternion q, Vector3 s)
+        /// <summary>
+        /// The inverse of TRS(pos, q, s): unscale, unrotate, untranslate.
+        /// </summary>
+        internal static Matrix4x4 InverseTRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             var inverseScale = new Vector3(1f / s.x, 1f / s.y, 1f / s.z);
             return TRS(Vector3.zero, Quaternion.identity, inverseScale)
                    * TRS(Vector3.zero, Quaternion.Inverse(q), Vector3.one)
-                   * TRS(-pos, Quaternion.identity, Vector3.one);
+                   * TRS(pos * -1f, Quaternion.identity, Vector3.one);
         }
 
-        public Vector3 MultiplyPoint3x4(Vector3 p)
+        internal Vector3 MultiplyPoint3x4(Vector3 p)
         {
             return new Vector3(
                 m00 * p.x + m01 * p.y + m02 * p.z + m03,
@@ -314,7 +327,7 @@ namespace UnityEngine
                 m20 * p.x + m21 * p.y + m22 * p.z + m23);
         }
 
-        public Vector3 MultiplyVector(Vector3 v)
+        internal Vector3 MultiplyVector(Vector3 v)
         {
             return new Vector3(
                 m00 * v.x + m01 * v.y + m02 * v.z,
@@ -326,8 +339,12 @@ namespace UnityEngine
         {
             var m = new Matrix4x4();
             for (var r = 0; r < 4; r++)
+            {
                 for (var c = 0; c < 4; c++)
+                {
                     m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
+                }
+            }
             return m;
         }
     }
@@ -344,21 +361,13 @@ namespace UnityEngine
 
         public static Color white { get { return new Color(1, 1, 1, 1); } }
         public static Color clear { get { return new Color(0, 0, 0, 0); } }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-        }
     }
 
     public struct Rect
     {
-        public float x;
-        public float y;
-        public float width;
-        public float height;
-
-        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public Rect(float x, float y, float width, float height)
+        {
+        }
     }
 
     [Serializable]
@@ -368,8 +377,8 @@ namespace UnityEngine
 
     public struct Plane
     {
-        public Vector3 normal;
-        public float distance;
+        Vector3 normal;
+        float distance;
 
         public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
         {
@@ -382,8 +391,8 @@ namespace UnityEngine
 
     public struct Ray
     {
-        public Vector3 origin;
-        public Vector3 direction;
+        internal Vector3 origin;
+        internal Vector3 direction;
 
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
     }
@@ -391,7 +400,5 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public float distance;
-        public Vector3 point;
     }
 }

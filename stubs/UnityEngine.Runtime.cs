@@ -10,8 +10,8 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; private set; }
-        public static float time { get; private set; }
-        public static int frameCount { get; private set; }
+        internal static float time { get; private set; }
+        internal static int frameCount { get; private set; }
 
         internal static void Advance(float delta)
         {
@@ -30,10 +30,12 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, A, B, C, D, E, F, G, N, P, Q, R, S, T, V, W, X, Z, Escape, Equals, Minus, KeypadPlus, KeypadMinus
+        A, B, C, D, E, F, G, N, P, Q, R, S, T, V, W, X, Z, Escape, Equals, Minus, KeypadPlus, KeypadMinus
     }
 
-    /// <summary>The host sets each frame's held keys, buttons and axes before it ticks.</summary>
+    /// <summary>
+    /// The host sets each frame's held keys, buttons and axes before it ticks.
+    /// </summary>
     public static class Input
     {
         static HashSet<KeyCode> _held = new HashSet<KeyCode>();
@@ -89,16 +91,25 @@ namespace UnityEngine
         public static Object Load(string path)
         {
             var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".png");
-            if (!File.Exists(file)) return null;
+            if (!File.Exists(file))
+            {
+                return null;
+            }
             var header = new byte[24];
-            using (var stream = File.OpenRead(file)) stream.ReadExactly(header, 0, header.Length);
+            using (var stream = File.OpenRead(file))
+            {
+                stream.ReadExactly(header, 0, header.Length);
+            }
             return new Texture2D(BigEndian(header, 16), BigEndian(header, 20)) { name = Path.GetFileName(path) };
         }
 
         public static T Load<T>(string path) where T : Object
         {
             var texture = Load(path) as Texture2D;
-            if (texture == null || typeof(T) != typeof(Sprite)) return texture as T;
+            if (texture == null || typeof(T) != typeof(Sprite))
+            {
+                return texture as T;
+            }
             return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)) as T;
         }
 
@@ -146,7 +157,9 @@ namespace UnityEngine
 
 namespace UnityEngine.Assertions
 {
-    /// <summary>Imported by the scripts, never called.</summary>
+    /// <summary>
+    /// Imported by the scripts, never called.
+    /// </summary>
     public static class Assert
     {
     }
