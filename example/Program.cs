@@ -22,7 +22,8 @@ public static class Program
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         var eventFiles = args.Length > 0
             ? args
-            : SampleEvents.Select(e => Path.Combine(AppContext.BaseDirectory, "events", e + ".csv")).ToArray();
+            : SampleEvents.Select(e => Path.Combine(AppContext.BaseDirectory, "events", e + ".csv"))
+                .ToArray();
         var scene = Scene.Build(eventFiles);
         EngineHost.Begin();
 
@@ -32,7 +33,10 @@ public static class Program
             int frames;
             if (int.TryParse(line.Trim(), out frames))
             {
-                for (var i = 0; i < frames && !EngineHost.QuitRequested; i++) Frame(scene, new string[0]);
+                for (var i = 0; i < frames && !EngineHost.QuitRequested; i++)
+                {
+                    Frame(scene, new string[0]);
+                }
             }
             else
             {
@@ -55,40 +59,70 @@ public static class Program
         var keys = new List<KeyCode>();
         var buttons = new List<string>();
         var axes = new Dictionary<string, float>();
-        var pressed = new Dictionary<GameObject, ulong> { { scene.ControllerLeft, 0 }, { scene.ControllerRight, 0 } };
-        var pads = new Dictionary<GameObject, Vector2> { { scene.ControllerLeft, Vector2.zero }, { scene.ControllerRight, Vector2.zero } };
+        var pressed = new Dictionary<GameObject, ulong>
+        {
+            { scene.ControllerLeft, 0 }, { scene.ControllerRight, 0 }
+        };
+        var pads = new Dictionary<GameObject, Vector2>
+        {
+            { scene.ControllerLeft, Vector2.zero }, { scene.ControllerRight, Vector2.zero }
+        };
         foreach (var token in tokens)
         {
             KeyCode key;
             var parts = token.Split('=');
-            var controller = token.StartsWith("Left.") ? scene.ControllerLeft : token.StartsWith("Right.") ? scene.ControllerRight : null;
+            var controller = token.StartsWith("Left.") ? scene.ControllerLeft
+                : token.StartsWith("Right.") ? scene.ControllerRight
+                : null;
             var control = controller == null ? null : parts[0].Substring(parts[0].IndexOf('.') + 1);
             if (control == "Pad")
             {
                 var xy = parts[1].Split(',');
-                pads[controller] = new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+                pads[controller] = new Vector2(
+                    float.Parse(xy[0], CultureInfo.InvariantCulture),
+                    float.Parse(xy[1], CultureInfo.InvariantCulture));
             }
-            else if (control == "Connect" || control == "Disconnect") controller.GetComponent<SteamVR_TrackedObject>().enabled = control == "Connect";
-            else if (control != null) pressed[controller] |= (ulong)typeof(InputHandler.ButtonMask).GetField(control).GetValue(null);
-            else if (parts.Length == 2) axes[parts[0]] = float.Parse(parts[1], CultureInfo.InvariantCulture);
-            else if (Enum.TryParse(token, out key)) keys.Add(key);
-            else buttons.Add(token);
+            else if (control == "Connect" || control == "Disconnect")
+            {
+                controller.GetComponent<SteamVR_TrackedObject>().enabled = control == "Connect";
+            }
+            else if (control != null)
+            {
+                pressed[controller] |= (ulong)typeof(InputHandler.ButtonMask).GetField(control).GetValue(null);
+            }
+            else if (parts.Length == 2)
+            {
+                axes[parts[0]] = float.Parse(parts[1], CultureInfo.InvariantCulture);
+            }
+            else if (Enum.TryParse(token, out key))
+            {
+                keys.Add(key);
+            }
+            else
+            {
+                buttons.Add(token);
+            }
         }
         foreach (var controller in pressed.Keys)
         {
             Scene.Device(controller).SetState(pressed[controller], pads[controller]);
-            controller.GetComponent<SteamVR_TrackedController>().triggerPressed = (pressed[controller] & InputHandler.ButtonMask.Trigger) != 0;
+            controller.GetComponent<SteamVR_TrackedController>().triggerPressed =
+                (pressed[controller] & InputHandler.ButtonMask.Trigger) != 0;
         }
         Input.SetFrame(keys, buttons, axes);
         EngineHost.Tick(FrameTime);
         var rest = FrameTime - watch.Elapsed.TotalSeconds;
-        if (rest > 0) Thread.Sleep(TimeSpan.FromSeconds(rest));
+        if (rest > 0)
+        {
+            Thread.Sleep(TimeSpan.FromSeconds(rest));
+        }
     }
 
     static string Status(Scene scene)
     {
         var belle = scene.BelleII.transform;
-        var alive = scene.BelleII.GetComponentsInChildren<ParticleController>().Count(p => p.CurrentState == ParticleState.Alive);
+        var alive = scene.BelleII.GetComponentsInChildren<ParticleController>()
+            .Count(p => p.CurrentState == ParticleState.Alive);
         return string.Format("event={0} time={1} paused={2} alive={3} detector={4} rotation={5}",
             Utility.GetEventManager().CurrentEventName, scene.Timeboard.text,
             Utility.GetEventController().IsPaused(), alive, belle.position, belle.eulerAngles);

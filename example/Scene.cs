@@ -14,17 +14,20 @@ public class Scene
 {
     public static readonly string[] ModelSections =
     {
-        "Active_ARICH_AerogelSupport", "Active_ARICH_ModuleWindow", "Active_BKLM_Gas", "Active_BKLM_Scint", "Active_CDC",
-        "Active_ECL", "Active_EKLM", "Active_PXD", "Active_SVD", "Active_TOP_Cuttest", "Active_TOP_Sensitive",
-        "Passive_ARICH", "Passive_BKLM", "Passive_CDC", "Passive_Coil", "Passive_Cryostat", "Passive_IR", "Passive_PXD",
-        "Passive_SVD", "Passive_TOP"
+        "Active_ARICH_AerogelSupport", "Active_ARICH_ModuleWindow", "Active_BKLM_Gas", "Active_BKLM_Scint",
+        "Active_CDC", "Active_ECL", "Active_EKLM", "Active_PXD", "Active_SVD", "Active_TOP_Cuttest",
+        "Active_TOP_Sensitive", "Passive_ARICH", "Passive_BKLM", "Passive_CDC", "Passive_Coil",
+        "Passive_Cryostat", "Passive_IR", "Passive_PXD", "Passive_SVD", "Passive_TOP"
     };
 
-    /// <summary>The parents that the mesh mergers look up by name; their pieces carry the parent's name as tag.</summary>
+    /// <summary>
+    /// The parents that the mesh mergers look up by name; their pieces carry the parent's name as tag.
+    /// </summary>
     public static readonly string[] MergedParts =
     {
-        "Active_ECL", "Active_SVD", "Active_PXD", "Active_BKLM", "Active_TOP_Sensitive", "Active_TOP_Scintilator",
-        "Active_ARICH", "Active_CDC", "ARICH_Envelope", "Passive_CDC", "Hangar_Bars", "Hangar_Walls"
+        "Active_ECL", "Active_SVD", "Active_PXD", "Active_BKLM", "Active_TOP_Sensitive",
+        "Active_TOP_Scintilator", "Active_ARICH", "Active_CDC", "ARICH_Envelope", "Passive_CDC",
+        "Hangar_Bars", "Hangar_Walls"
     };
 
     public GameObject BelleII;
@@ -37,7 +40,9 @@ public class Scene
 
     static readonly Material Standard = new Material(Shader.Find("Standard"));
 
-    /// <summary>Builds the scene for the given event files (CSV paths), event 0 loading at start.</summary>
+    /// <summary>
+    /// Builds the scene for the given event files (CSV paths), event 0 loading at start.
+    /// </summary>
     public static Scene Build(string[] eventFiles)
     {
         EngineHost.Reset();
@@ -53,22 +58,33 @@ public class Scene
         var active = Child(scene.BelleII, "ActiveModels");
         var passive = Child(scene.BelleII, "PassiveModels");
         var offset = -4.2f;
-        foreach (var section in ModelSections.Concat(new[] { "Active_BKLM", "Active_TOP_Scintilator", "Active_ARICH", "ARICH_Envelope" }))
+        var mergedOnly = new[] { "Active_BKLM", "Active_TOP_Scintilator", "Active_ARICH", "ARICH_Envelope" };
+        foreach (var section in ModelSections.Concat(mergedOnly))
         {
             var parent = Child(section.StartsWith("Passive") ? passive : active, section);
-            Piece(parent, section + "_Piece", MergedParts.Contains(section) ? section : "Untagged", new Vector3(offset += 0.35f, 0, 0));
+            var tag = MergedParts.Contains(section) ? section : "Untagged";
+            Piece(parent, section + "_Piece", tag, new Vector3(offset += 0.35f, 0, 0));
         }
         var ecl = GameObject.Find("Active_ECL_Piece").transform.localPosition;
-        Piece(GameObject.Find("Active_ECL"), "Active_ECL_Barrel", "Active_ECL_Barrel", ecl + new Vector3(0, 0.4f, 0));
-        Piece(Tagged("Enclosure", "DetectorEnclosure", scene.BelleII), "EnclosurePiece", "Untagged", new Vector3(0, -1.5f, 0));
-        Piece(Tagged("CutAway", "CrossSectionView", scene.BelleII), "CutAwayPiece", "Untagged", new Vector3(0, -1.5f, 0.5f));
+        Piece(GameObject.Find("Active_ECL"), "Active_ECL_Barrel", "Active_ECL_Barrel",
+            ecl + new Vector3(0, 0.4f, 0));
+        Piece(Tagged("Enclosure", "DetectorEnclosure", scene.BelleII), "EnclosurePiece", "Untagged",
+            new Vector3(0, -1.5f, 0));
+        Piece(Tagged("CutAway", "CrossSectionView", scene.BelleII), "CutAwayPiece", "Untagged",
+            new Vector3(0, -1.5f, 0.5f));
 
         var hangar = new GameObject("Hangar");
         Piece(Child(hangar, "Hangar_Bars"), "Bar", "Hangar_Bars", new Vector3(0, 4.5f, 0));
         scene.HangarWalls = Child(hangar, "Hangar_Walls");
-        var walls = new[] { new Vector3(0, 0, 6), new Vector3(6, 0, 0), new Vector3(0, 5, 0), new Vector3(0, 0, -6), new Vector3(0, -3, 0), new Vector3(-6, 0, 0) };
+        var walls = new[]
+        {
+            new Vector3(0, 0, 6), new Vector3(6, 0, 0), new Vector3(0, 5, 0),
+            new Vector3(0, 0, -6), new Vector3(0, -3, 0), new Vector3(-6, 0, 0)
+        };
         var directions = Enum.GetNames(typeof(DistanceCalculator.Directions));
-        var planeObjects = walls.Select((position, i) => Piece(scene.HangarWalls, "Wall_" + directions[i], "Hangar_Walls", position)).ToArray();
+        var planeObjects = walls
+            .Select((position, i) => Piece(scene.HangarWalls, "Wall_" + directions[i], "Hangar_Walls", position))
+            .ToArray();
         new GameObject("DistanceController").AddComponent<DistanceCalculator>().PlaneObjects = planeObjects;
         new GameObject("MeshMerger").AddComponent<MeshMerger>();
 
@@ -76,12 +92,18 @@ public class Scene
         scene.DetectorIdentifiersManager = new DetectorIdentifiersManager(identifiers);
 
         // Before the event manager, whose reader thread reads the constants' defaults set in Start.
-        var constants = Tagged("ParticleConstantsManager", "ParticleConstantsManager").AddComponent<ParticleConstantsManager>();
-        constants.ParticleConstantsDataFile = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "ParticleConstants.csv")));
+        var constants = Tagged("ParticleConstantsManager", "ParticleConstantsManager")
+            .AddComponent<ParticleConstantsManager>();
+        var constantsFile = Path.Combine(AppContext.BaseDirectory, "Data", "ParticleConstants.csv");
+        constants.ParticleConstantsDataFile = new TextAsset(File.ReadAllText(constantsFile));
         constants.DefaultMaterial = new Material(Shader.Find("Particles/Additive")) { name = "ParticleMaterial" };
         var eventManager = Tagged("EventManager", "EventManager").AddComponent<EventManager>();
-        eventManager.EventCsvFiles = eventFiles.Select(f => new TextAsset(File.ReadAllText(f)) { name = Path.GetFileNameWithoutExtension(f) }).ToArray();
-        eventManager.EventTitleImages = eventManager.EventCsvFiles.Select(f => (Texture)new Texture2D(8, 8) { name = f.name }).ToArray();
+        eventManager.EventCsvFiles = eventFiles
+            .Select(f => new TextAsset(File.ReadAllText(f)) { name = Path.GetFileNameWithoutExtension(f) })
+            .ToArray();
+        eventManager.EventTitleImages = eventManager.EventCsvFiles
+            .Select(f => (Texture)new Texture2D(8, 8) { name = f.name })
+            .ToArray();
         eventManager.IndexOfEventToLoadOnStart = 0;
         eventManager.LoadEventOnStart = true;
         Tagged("DetectorConstantsManager", "DetectorConstantsManager").AddComponent<DetectorConstantsManager>();
@@ -95,22 +117,29 @@ public class Scene
         particlePrefab.AddComponent<ParticleTrailController>();
         particlePrefab.AddComponent<BoxCollider>();
         var drawerPrefab = new GameObject("PathLineDrawerPrefab");
-        drawerPrefab.AddComponent<PathLinesController>().FastLineRenderer = drawerPrefab.AddComponent<FastLineRenderer>();
-        foreach (var prefab in new[] { systemPrefab, particlePrefab, drawerPrefab }) EngineHost.MakeAsset(prefab);
+        drawerPrefab.AddComponent<PathLinesController>().FastLineRenderer =
+            drawerPrefab.AddComponent<FastLineRenderer>();
+        foreach (var prefab in new[] { systemPrefab, particlePrefab, drawerPrefab })
+        {
+            EngineHost.MakeAsset(prefab);
+        }
 
-        var systems = Tagged("ParticleSystemsManager", "ParticleSystemsManager").AddComponent<ParticleSystemsManager>();
+        var systems = Tagged("ParticleSystemsManager", "ParticleSystemsManager")
+            .AddComponent<ParticleSystemsManager>();
         systems.ParticleSystemPrefab = systemPrefab;
         systems.ParticleGameObjectPrefab = particlePrefab;
         var trails = Tagged("ParticleTrailsManager", "ParticleTrailsManager");
         trails.AddComponent<ParticleTrailsManager>().FastLineRenderer = trails.AddComponent<FastLineRenderer>();
-        Tagged("PathLinesManager", "PathLinesManager").AddComponent<PathLinesManager>().PathLineDrawerPrefab = drawerPrefab;
+        Tagged("PathLinesManager", "PathLinesManager").AddComponent<PathLinesManager>().PathLineDrawerPrefab =
+            drawerPrefab;
 
         var models = Tagged("ModelManager", "ModelManager").AddComponent<ModelManager>();
         models.ActiveModelsParent = active;
         models.PassiveModelsParent = passive;
         foreach (var field in typeof(ModelManager).GetFields().Where(f => f.Name.StartsWith("Initial")))
         {
-            field.SetValue(models, field.FieldType == typeof(bool) ? (object)true : field.Name.Contains("Passive") ? 0.3f : 1f);
+            field.SetValue(models,
+                field.FieldType == typeof(bool) ? (object)true : field.Name.Contains("Passive") ? 0.3f : 1f);
         }
         Tagged("TimeManager", "TimeManager").AddComponent<TimeManager>();
         var ui = Tagged("InterfaceManager", "InterfaceManager").AddComponent<InterfaceManager>();
@@ -128,7 +157,8 @@ public class Scene
         scene.ControllerLeft = Controller(rig, "ControllerLeft", 1);
         scene.ControllerRight = Controller(rig, "ControllerRight", 2);
         scene.ControllerRight.AddComponent<Pointer>().Activated = true;
-        scene.ControllerRight.transform.localPosition = new Vector3(GameObject.Find("Active_CDC_Piece").transform.position.x, 0, 0);
+        var cdc = GameObject.Find("Active_CDC_Piece").transform.position;
+        scene.ControllerRight.transform.localPosition = new Vector3(cdc.x, 0, 0);
         var manager = rig.AddComponent<SteamVR_ControllerManager>();
         manager.left = scene.ControllerLeft;
         manager.right = scene.ControllerRight;
@@ -149,7 +179,9 @@ public class Scene
         return scene;
     }
 
-    /// <summary>Connects or disconnects each controller, as the tracking system does.</summary>
+    /// <summary>
+    /// Connects or disconnects each controller, as the tracking system does.
+    /// </summary>
     public void Connect(bool left, bool right)
     {
         ControllerLeft.GetComponent<SteamVR_TrackedObject>().enabled = left;
@@ -164,7 +196,10 @@ public class Scene
     static GameObject Tagged(string name, string tag, GameObject parent = null)
     {
         var go = new GameObject(name) { tag = tag };
-        if (parent != null) go.transform.SetParent(parent.transform, false);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent.transform, false);
+        }
         return go;
     }
 
@@ -207,7 +242,10 @@ public class Scene
         var model = Child(controller, "Model");
         model.AddComponent<SteamVR_RenderModel>().renderModelName = "vr_controller_vive_1_5";
         model.AddComponent<DisableControllerShadows>();
-        foreach (var part in new[] { "body", "trigger", "trackpad" }) Child(model, part).AddComponent<MeshRenderer>();
+        foreach (var part in new[] { "body", "trigger", "trackpad" })
+        {
+            Child(model, part).AddComponent<MeshRenderer>();
+        }
         return controller;
     }
 
@@ -216,6 +254,8 @@ public class Scene
         var indicator = Tagged(tag, tag, hud);
         indicator.AddComponent<Image>();
         indicator.AddComponent<SpriteController>().Sprites = new[] { "A", "B", "C" }
-            .Select(n => Sprite.Create(new Texture2D(1, 1) { name = tag + n }, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f))).ToArray();
+            .Select(n => Sprite.Create(
+                new Texture2D(1, 1) { name = tag + n }, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f)))
+            .ToArray();
     }
 }
