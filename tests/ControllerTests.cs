@@ -64,7 +64,7 @@ public class ControllerTests
         play.Scene.Connect(true, true);
         play.Frames(1);
         Assert.False(play.Scene.AppController.transform.Find("WarningMessage").gameObject.activeSelf);
-        NavigationTests.Near(new Vector3(0, -0.23f, 0.24f), left.transform.Find("CanvasHUD").localPosition);
+        Near.Point(new Vector3(0, -0.23f, 0.24f), left.transform.Find("CanvasHUD").localPosition);
 
         Scene.Device(left).SetState(InputHandler.ButtonMask.Grip, new Vector2(1, 0));
         for (var i = 0; i < 4; i++)
@@ -72,8 +72,8 @@ public class ControllerTests
             left.transform.position += new Vector3(0.01f, 0, 0);
             play.Frames(1);
         }
-        NavigationTests.Near(new Vector3(4 * 0.01f * 500 * 2.5f * Play.FrameTime, 0, 0), belle.position, 1e-3f);
-        NavigationTests.Near(Quaternion.AngleAxis(-4 * 0.625f, Vector3.up) * Quaternion.AngleAxis(45, Vector3.forward), belle.localRotation);
+        Near.Point(new Vector3(4 * 0.01f * 500 * 2.5f * Play.FrameTime, 0, 0), belle.position, 1e-3f);
+        Near.Turn(Quaternion.AngleAxis(-4 * 0.625f, Vector3.up) * Quaternion.AngleAxis(45, Vector3.forward), belle.localRotation);
 
         var enclosure = belle.Find("Enclosure").gameObject;
         var enclosureShown = enclosure.activeSelf;
@@ -213,13 +213,13 @@ public class ControllerTests
         play.Frames(1);
         Scene.Device(left).SetState(InputHandler.ButtonMask.Grip, Vector2.zero);
         play.Frames(170);
-        NavigationTests.Near(moved, belle.position);
+        Near.Point(moved, belle.position);
 
         play.Frames(15);
         Scene.Device(left).SetState(0, Vector2.zero);
         Assert.True(belle.position.x < moved.x);
         play.Frames(100);
-        NavigationTests.Near(Vector3.zero, belle.position);
+        Near.Point(Vector3.zero, belle.position);
         Assert.Empty(EngineHost.Exceptions);
     }
 

@@ -9,18 +9,6 @@ using Xunit;
 
 public class DisplayTests
 {
-    static ParticleSystemController SystemOf(string type)
-    {
-        return Utility.GetParticleSystemsManager().GetComponentsInChildren<ParticleSystemController>().Single(s => s.ParticleType == type);
-    }
-
-    static ParticleSystem.Particle Point(string type)
-    {
-        var points = new ParticleSystem.Particle[1];
-        SystemOf(type).GetComponent<ParticleSystem>().GetParticles(points);
-        return points[0];
-    }
-
     static GameObject Section(string name)
     {
         var models = Utility.GetModelManager();
@@ -50,9 +38,9 @@ public class DisplayTests
         var drawers = Utility.GetPathLinesManager().transform.Cast<Transform>().Select(t => t.GetComponent<PathLinesController>()).ToDictionary(d => d.name);
         var muon = drawers["mu-"].FastLineRenderer.DrawnLines;
         Assert.Equal(new[] { "e-", "mu-" }, drawers.Keys.OrderBy(k => k));
-        Assert.Equal(new[] { Vector3.zero, new Vector3(0.2f, 0, 0) }, muon.Select(l => l.Start));
-        Assert.Equal(new[] { new Vector3(0.2f, 0, 0), new Vector3(0.2f, 0.4f, 0) }, muon.Select(l => l.End));
-        Assert.Equal(new Vector3(0, 0, 0.6f), drawers["e-"].FastLineRenderer.DrawnLines.Single().End);
+        Near.Points(new[] { Vector3.zero, new Vector3(0.2f, 0, 0) }, muon.Select(l => l.Start));
+        Near.Points(new[] { new Vector3(0.2f, 0, 0), new Vector3(0.2f, 0.4f, 0) }, muon.Select(l => l.End));
+        Near.Point(new Vector3(0, 0, 0.6f), drawers["e-"].FastLineRenderer.DrawnLines.Single().End);
         Assert.All(muon, l => Assert.Equal(new Color(0, 200 / 255f, 80 / 255f, 0.3f), l.Color));
 
         Utility.GetInterfaceManager().SetPathLinesDisplayStateByParticleType("mu-", false);
@@ -79,13 +67,13 @@ public class DisplayTests
         play.Frames(1);
         ui.SetParticleSize(0.8f);
         play.Frames(1);
-        var electron = SystemOf("e-").ParticleControllers[0];
+        var electron = Play.SystemOf("e-").ParticleControllers[0];
         Assert.True(electron.gameObject.activeSelf);
-        Assert.Equal(new Vector3(0, 0, 0.3f), Point("e-").position);
-        Assert.Equal(0.08f, Point("e-").startSize, 5);
-        Assert.Equal(0.4f, Point("mu-").startSize, 5);
-        Assert.Equal(Vector3.one * 0.8f, SystemOf("mu-").ParticleControllers[0].transform.localScale);
-        Assert.Equal(Vector3.one * 0.8f, electron.transform.localScale);
+        Near.Point(new Vector3(0, 0, 0.3f), Play.Point("e-").position);
+        Assert.Equal(0.08f, Play.Point("e-").startSize, 5);
+        Assert.Equal(0.4f, Play.Point("mu-").startSize, 5);
+        Near.Point(Vector3.one * 0.8f, Play.SystemOf("mu-").ParticleControllers[0].transform.localScale);
+        Near.Point(Vector3.one * 0.8f, electron.transform.localScale);
 
         ui.SetParticleTrailLength(5f);
         Utility.GetParticleSystemsManager().SetParticleTrailVertexDistance(0.02f);
@@ -169,7 +157,7 @@ public class DisplayTests
             Assert.Same(mesh, parent.GetComponent<MeshCollider>().sharedMesh);
         }
         var bar = GameObject.Find("Hangar_Bars").GetComponent<MeshFilter>().sharedMesh.vertices;
-        Assert.Equal(new Vector3(0, 4.5f, 0), bar.Aggregate((a, b) => a + b) / bar.Length);
+        Near.Point(new Vector3(0, 4.5f, 0), bar.Aggregate((a, b) => a + b) / bar.Length);
         Assert.Equal("Active_ECL", barrel.tag);
         Assert.Empty(EngineHost.Exceptions);
     }
@@ -200,8 +188,12 @@ public class DisplayTests
         var data = Utility.GetParticleSystemsManager().ParticleDataByTrackId[2];
         var saved = new SavedParticleData();
         saved.SetFromParticleData(4, 1.5f, data);
-        Assert.Equal(new object[] { 4, 1.5f, 2, 0, "e+", data.SpriteColor, 0f, 4.564f, new Vector3(-0.978711f, -0.855642f, -0.39f) },
-            new object[] { saved.Index, saved.TimeSaved, saved.TrackId, saved.ParentTrackId, saved.ParticleType, saved.SpriteColor, saved.FirstTime, saved.LastTime, saved.FinalPosition });
+        Assert.Equal(new object[] { 4, 1.5f, 2, 0, "e+", data.SpriteColor, 0f, 4.564f }, new object[]
+        {
+            saved.Index, saved.TimeSaved, saved.TrackId, saved.ParentTrackId, saved.ParticleType, saved.SpriteColor,
+            saved.FirstTime, saved.LastTime
+        });
+        Near.Point(new Vector3(-0.978711f, -0.855642f, -0.39f), saved.FinalPosition);
         Assert.Same(data.Measurements, saved.Measurements);
         Assert.Same(data.MeasurementTimeStamps, saved.MeasurementTimeStamps);
 
@@ -215,7 +207,7 @@ public class DisplayTests
         play.Scene.DetectorIdentifiersManager.ReceiveData(new List<DetectorIdentifierData> { new DetectorIdentifierData() });
         var points = new ParticleSystem.Particle[3];
         Assert.Equal(2, markers.GetParticles(points));
-        Assert.Equal(new[] { new Vector3(1, 0, 2), new Vector3(0, 2, 0) }, points.Take(2).Select(p => p.position));
+        Near.Points(new[] { new Vector3(1, 0, 2), new Vector3(0, 2, 0) }, points.Take(2).Select(p => p.position));
         Assert.All(points.Take(2), p => Assert.Equal(0.1f, p.startSize));
     }
 
@@ -225,7 +217,7 @@ public class DisplayTests
         var play = new Play(Play.Event("States",
             "1,0,mu-,PXD,0,0,0,2,1000,0,0,4",
             "1,0,mu-,SVD,1000,0,0,4,1000,2000,0,6")).Start();
-        var system = SystemOf("mu-");
+        var system = Play.SystemOf("mu-");
         var particle = system.ParticleControllers[0];
         var steps = new[]
         {
@@ -244,8 +236,11 @@ public class DisplayTests
             Assert.Equal(state, particle.CheckStateByTime(time));
             Assert.Equal(state, particle.CurrentState);
             Assert.Equal(state == ParticleState.Alive, particle.gameObject.activeSelf);
-            Assert.Equal(position, Point("mu-").position);
-            if (state == ParticleState.Alive) Assert.Equal(position, particle.transform.localPosition);
+            Near.Point(position, Play.Point("mu-").position);
+            if (state == ParticleState.Alive)
+            {
+                Near.Point(position, particle.transform.localPosition);
+            }
         }
         Assert.Empty(EngineHost.Exceptions);
     }

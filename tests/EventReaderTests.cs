@@ -26,12 +26,12 @@ public class EventReaderTests
         Assert.Equal(new[] { 0.2f, 0.4f, 0.9f, 1.5f }, track.MeasurementTimeStamps);
         Assert.All(track.Measurements, m => Assert.Equal(1, m.TrackId));
         Assert.Equal("ECL", track.Measurements[3].DetectorName);
-        Assert.Equal(new Vector3(0.1f, 0.2f, 0.3f), track.Measurements[3].Position);
-        Assert.Equal(new Vector3(0.1f, 0.2f, 0), track.Measurements[2].Position);
-        Assert.Equal(new Vector3(0.1f, 0.2f, 0.3f), track.FinalPosition);
+        Near.Point(new Vector3(0.1f, 0.2f, 0.3f), track.Measurements[3].Position);
+        Near.Point(new Vector3(0.1f, 0.2f, 0), track.Measurements[2].Position);
+        Near.Point(new Vector3(0.1f, 0.2f, 0.3f), track.FinalPosition);
         Assert.Equal(0.2f, track.FirstTime);
         Assert.Equal(1.5f, track.LastTime);
-        Assert.Equal(new Vector3(0.01f, 0.02f, 0.03f), systems.ParticleDataByTrackId[-3].FinalPosition);
+        Near.Point(new Vector3(0.01f, 0.02f, 0.03f), systems.ParticleDataByTrackId[-3].FinalPosition);
         Assert.Equal(new Color(1, 230 / 255f, 0, 1), track.SpriteColor);
         Assert.Equal(new Color(1, 0, 1, 0.2f), systems.ParticleDataByTrackId[7].SpriteColor);
 

@@ -9,17 +9,6 @@ public class NavigationTests
 {
     const float Step = 2.5f * Play.FrameTime;
 
-    public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-4f)
-    {
-        Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + " but was " + actual);
-    }
-
-    public static void Near(Quaternion expected, Quaternion actual)
-    {
-        Near(expected * Vector3.right, actual * Vector3.right);
-        Near(expected * Vector3.up, actual * Vector3.up);
-    }
-
     [Fact]
     public void KeysMoveTurnAndCutAwayTheDetectorVBringsItBackOverAHundredFramesAndEscapeQuits()
     {
@@ -32,8 +21,8 @@ public class NavigationTests
 
         play.Frames(9, KeyCode.W, KeyCode.A, KeyCode.X, KeyCode.R, KeyCode.Q);
         play.Frames(3, KeyCode.S, KeyCode.D, KeyCode.Z, KeyCode.F, KeyCode.E);
-        Near(new Vector3(6 * Step, 3 * Step, 6 * Step), belle.position);
-        Near(Quaternion.AngleAxis(3, Vector3.up) * Quaternion.AngleAxis(42, Vector3.forward), belle.localRotation);
+        Near.Point(new Vector3(6 * Step, 3 * Step, 6 * Step), belle.position);
+        Near.Turn(Quaternion.AngleAxis(3, Vector3.up) * Quaternion.AngleAxis(42, Vector3.forward), belle.localRotation);
 
         play.Press(KeyCode.C);
         Assert.Equal(!enclosureShown, enclosure.activeSelf);
@@ -42,8 +31,8 @@ public class NavigationTests
         play.Press(KeyCode.V).Frames(97);
         Assert.True(Vector3.Distance(Vector3.zero, belle.position) > 1e-3f);
         play.Frames(1);
-        Near(Vector3.zero, belle.position);
-        Near(Quaternion.identity, belle.localRotation);
+        Near.Point(Vector3.zero, belle.position);
+        Near.Turn(Quaternion.identity, belle.localRotation);
 
         Assert.False(EngineHost.QuitRequested);
         play.Frames(1, KeyCode.Escape);
@@ -60,7 +49,7 @@ public class NavigationTests
         var belle = play.Scene.BelleII.transform;
 
         play.Frames(100, KeyCode.S, KeyCode.A, KeyCode.Z);
-        Near(new Vector3(-100 * Step, -50 * Step, 100 * Step), belle.position, 1e-3f);
+        Near.Point(new Vector3(-100 * Step, -50 * Step, 100 * Step), belle.position, 1e-3f);
         Assert.Empty(pulses);
 
         play.Frames(120, KeyCode.S, KeyCode.A, KeyCode.Z);
@@ -123,7 +112,7 @@ public class NavigationTests
         foreach (var tag in new[] { "EventCanvasI", "EventCanvasII" })
         {
             var canvas = GameObject.FindWithTag(tag).transform;
-            Near((canvas.position - camera.position).normalized, canvas.forward);
+            Near.Point((canvas.position - camera.position).normalized, canvas.forward);
         }
         foreach (var controller in new[] { play.Scene.ControllerLeft, play.Scene.ControllerRight })
         {

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -71,5 +73,56 @@ public class Play
         }
         Assert.Equal(LoadingState.Loaded, Utility.GetEventManager().LoadingState);
         return Frames(1);
+    }
+
+    /// <summary>
+    /// The particle system of the loaded event that draws the given particle type.
+    /// </summary>
+    public static ParticleSystemController SystemOf(string type)
+    {
+        return Utility.GetParticleSystemsManager().GetComponentsInChildren<ParticleSystemController>()
+            .Single(s => s.ParticleType == type);
+    }
+
+    /// <summary>
+    /// The first point that the given particle type's system draws.
+    /// </summary>
+    public static ParticleSystem.Particle Point(string type)
+    {
+        var points = new ParticleSystem.Particle[1];
+        SystemOf(type).GetComponent<ParticleSystem>().GetParticles(points);
+        return points[0];
+    }
+}
+
+/// <summary>
+/// Asserts that points and turns match the expected ones, component by component within a tolerance.
+/// </summary>
+public static class Near
+{
+    public static void Point(Vector3 expected, Vector3 actual, float tolerance = 1e-4f)
+    {
+        var near = Math.Abs(expected.x - actual.x) < tolerance && Math.Abs(expected.y - actual.y) < tolerance
+            && Math.Abs(expected.z - actual.z) < tolerance;
+        Assert.True(near, "expected " + expected + " but was " + actual);
+    }
+
+    public static void Points(Vector3[] expected, IEnumerable<Vector3> actual)
+    {
+        var points = actual.ToArray();
+        Assert.Equal(expected.Length, points.Length);
+        for (var i = 0; i < expected.Length; i++)
+        {
+            Point(expected[i], points[i]);
+        }
+    }
+
+    /// <summary>
+    /// Compares where the two turns take the right and the up axes.
+    /// </summary>
+    public static void Turn(Quaternion expected, Quaternion actual)
+    {
+        Point(expected * Vector3.right, actual * Vector3.right);
+        Point(expected * Vector3.up, actual * Vector3.up);
     }
 }

@@ -79,7 +79,7 @@ public class StartupTests
         var speedSprite = GameObject.FindWithTag("TimeSpeedIndicator").GetComponent<Image>();
         play.Press(KeyCode.T).Press(KeyCode.G).Frames(20, KeyCode.W);
         Assert.True(hud.activeSelf);
-        Assert.NotEqual(origin, belle.position);
+        Assert.True(Vector3.Distance(origin, belle.position) > 1e-3f);
         Assert.False(belle.Find("Enclosure").gameObject.activeSelf);
 
         Utility.GetControllManager().ResetScene();
@@ -90,7 +90,7 @@ public class StartupTests
         Assert.Equal(0f, Utility.GetTimeManager().GetCurrentTime());
         Assert.False(hud.activeSelf);
         Assert.Equal("TimeSpeedIndicatorA", speedSprite.sprite.name);
-        Assert.True(Vector3.Distance(origin, belle.position) < 1e-4f);
+        Near.Point(origin, belle.position);
         Assert.True(belle.Find("Enclosure").gameObject.activeSelf);
         ui.LoadEvent("StartupNav7");
         play.Loaded().Press(KeyCode.N).Loaded();

@@ -22,19 +22,6 @@ public class TimeTests
         return GameObject.FindWithTag(indicatorTag).GetComponent<Image>().sprite.name;
     }
 
-    static Vector3 Point(string type)
-    {
-        var system = Utility.GetParticleSystemsManager().GetComponentsInChildren<ParticleSystemController>().Single(s => s.ParticleType == type);
-        var points = new ParticleSystem.Particle[1];
-        system.GetComponent<ParticleSystem>().GetParticles(points);
-        return points[0].position;
-    }
-
-    static void AssertNear(Vector3 expected, Vector3 actual)
-    {
-        Assert.True(Vector3.Distance(expected, actual) < 1e-4f, expected + " != " + actual);
-    }
-
     [Fact]
     public void PlayingMovesTheClockAndTheParticlesThroughTheEventAndLoopsAtItsEnd()
     {
@@ -55,20 +42,20 @@ public class TimeTests
         Assert.Equal(before + Play.FrameTime * 3, Now(), 5);
         Assert.Equal(Now().ToString("N2"), play.Scene.Timeboard.text);
         Assert.Equal("TimeFlowIndicatorC", SpriteOf("TimeFlowIndicator"));
-        AssertNear(new Vector3(0, 0, Now()), Point("gamma"));
-        AssertNear(new Vector3(0, 0, Now()), gamma.transform.localPosition);
+        Near.Point(new Vector3(0, 0, Now()), Play.Point("gamma").position);
+        Near.Point(new Vector3(0, 0, Now()), gamma.transform.localPosition);
         Assert.Equal(ParticleState.Potential, electron.CurrentState);
-        AssertNear(new Vector3(0, -10000, 0), Point("e-"));
+        Near.Point(new Vector3(0, -10000, 0), Play.Point("e-").position);
 
         PlayUntil(play, 0.45f);
         Assert.Equal(ParticleState.Dead, gamma.CurrentState);
         Assert.False(gamma.gameObject.activeSelf);
         Assert.True(electron.gameObject.activeSelf);
-        AssertNear(new Vector3(Now() - 0.3f, 0, 0), Point("e-"));
+        Near.Point(new Vector3(Now() - 0.3f, 0, 0), Play.Point("e-").position);
 
         PlayUntil(play, 0.9f);
-        AssertNear(new Vector3(0.3f, Now() - 0.6f, 0), Point("e-"));
-        AssertNear(Point("e-"), electron.transform.localPosition);
+        Near.Point(new Vector3(0.3f, Now() - 0.6f, 0), Play.Point("e-").position);
+        Near.Point(Play.Point("e-").position, electron.transform.localPosition);
 
         PlayUntil(play, 1.2f);
         Assert.Equal(ParticleState.Dead, electron.CurrentState);

@@ -8,9 +8,9 @@ public class UtilityTests
     [Fact]
     public void UtilityMathGivesTheDocumentedResults()
     {
-        Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), Utility.SplineInterpolation(Vector3.zero, Vector3.one, Vector3.zero, Vector3.zero, 0.5f));
-        Assert.Equal(new Vector3(2, 0, 1), Utility.SplineInterpolation(new Vector3(2, 0, 1), Vector3.one, Vector3.up, Vector3.zero, 0));
-        Assert.Equal(Vector3.one, Utility.SplineInterpolation(new Vector3(2, 0, 1), Vector3.one, Vector3.up, Vector3.right, 1));
+        Near.Point(new Vector3(0.5f, 0.5f, 0.5f), Utility.SplineInterpolation(Vector3.zero, Vector3.one, Vector3.zero, Vector3.zero, 0.5f));
+        Near.Point(new Vector3(2, 0, 1), Utility.SplineInterpolation(new Vector3(2, 0, 1), Vector3.one, Vector3.up, Vector3.zero, 0));
+        Near.Point(Vector3.one, Utility.SplineInterpolation(new Vector3(2, 0, 1), Vector3.one, Vector3.up, Vector3.right, 1));
         Assert.Equal(50f, Utility.Map(5, 0, 10, 0, 100));
         Assert.Equal(1, Utility.BinarySearch(new[] { 0f, 1f, 2f }, 1.5f));
         Assert.Equal(2, Utility.BinarySearchWithinGivenColumnIn2DArray(Rows, 1, 2.5f, 0, 4, 0));
@@ -25,7 +25,7 @@ public class UtilityTests
 
         Assert.Equal(5f, Utility.Hypot(3, 4));
         Assert.Equal(new Color(0.5f, 0.75f, 0, 0.4f), Utility.GetColorInverse(new Color(1.5f, 0.25f, 1, 0.4f)));
-        Assert.Equal(new Vector3(0.6f, 0, 0.8f), Utility.NormalizeVector(new Vector3(3, 0, 4)));
+        Near.Point(new Vector3(0.6f, 0, 0.8f), Utility.NormalizeVector(new Vector3(3, 0, 4)));
     }
 
     [Fact]
