@@ -34,9 +34,7 @@ public class Scene
     public GameObject AppController;
     public GameObject ControllerLeft;
     public GameObject ControllerRight;
-    public GameObject HangarWalls;
     public Text Timeboard;
-    public DetectorIdentifiersManager DetectorIdentifiersManager;
 
     static readonly Material Standard = new Material(Shader.Find("Standard"));
 
@@ -75,7 +73,7 @@ public class Scene
 
         var hangar = new GameObject("Hangar");
         Piece(Child(hangar, "Hangar_Bars"), "Bar", "Hangar_Bars", new Vector3(0, 4.5f, 0));
-        scene.HangarWalls = Child(hangar, "Hangar_Walls");
+        var hangarWalls = Child(hangar, "Hangar_Walls");
         var walls = new[]
         {
             new Vector3(0, 0, 6), new Vector3(6, 0, 0), new Vector3(0, 5, 0),
@@ -83,13 +81,10 @@ public class Scene
         };
         var directions = Enum.GetNames(typeof(DistanceCalculator.Directions));
         var planeObjects = walls
-            .Select((position, i) => Piece(scene.HangarWalls, "Wall_" + directions[i], "Hangar_Walls", position))
+            .Select((position, i) => Piece(hangarWalls, "Wall_" + directions[i], "Hangar_Walls", position))
             .ToArray();
         new GameObject("DistanceController").AddComponent<DistanceCalculator>().PlaneObjects = planeObjects;
         new GameObject("MeshMerger").AddComponent<MeshMerger>();
-
-        var identifiers = Child(scene.BelleII, "DetectorIdentifiers").AddComponent<ParticleSystem>();
-        scene.DetectorIdentifiersManager = new DetectorIdentifiersManager(identifiers);
 
         // Before the event manager, whose reader thread reads the constants' defaults set in Start.
         var constants = Tagged("ParticleConstantsManager", "ParticleConstantsManager")
@@ -177,15 +172,6 @@ public class Scene
         scene.AppController.AddComponent<InputHandler>().WarningMessage = warning;
         scene.AppController.AddComponent<ControllManager>();
         return scene;
-    }
-
-    /// <summary>
-    /// Connects or disconnects each controller, as the tracking system does.
-    /// </summary>
-    public void Connect(bool left, bool right)
-    {
-        ControllerLeft.GetComponent<SteamVR_TrackedObject>().enabled = left;
-        ControllerRight.GetComponent<SteamVR_TrackedObject>().enabled = right;
     }
 
     public static SteamVR_Controller.Device Device(GameObject controller)

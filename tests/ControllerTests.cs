@@ -61,7 +61,7 @@ public class ControllerTests
         var play = new Play().Start();
         var left = play.Scene.ControllerLeft;
         var belle = play.Scene.BelleII.transform;
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
         play.Frames(1);
         Assert.False(play.Scene.AppController.transform.Find("WarningMessage").gameObject.activeSelf);
         Near.Point(new Vector3(0, -0.23f, 0.24f), left.transform.Find("CanvasHUD").localPosition);
@@ -96,7 +96,7 @@ public class ControllerTests
         var play = new Play();
         play.Scene.AppController.GetComponent<ControllManager>().SingleControllerMode = single;
         play.Start();
-        play.Scene.Connect(left, right);
+        play.Connect(left, right);
         Scene.Device(play.Scene.ControllerLeft).SetState(InputHandler.ButtonMask.Touchpad, new Vector2(1, 0));
         play.Frames(3);
 
@@ -122,10 +122,10 @@ public class ControllerTests
         {
             Model(left).renderModelName = Oculus;
         }
-        play.Scene.Connect(true, false);
+        play.Connect(true, false);
         play.Frames(1);
         Model(left).renderModelName = Oculus;
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
         play.Press(KeyCode.N).Loaded();
 
         Press(play, left, InputHandler.ButtonMask.Trigger, Vector2.zero);
@@ -143,7 +143,7 @@ public class ControllerTests
     public void RightTouchpadSectorsStepPauseAndSlowDownOnlyWithinFortyFiveDegrees()
     {
         var play = new Play().Start();
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
         var right = play.Scene.ControllerRight;
         var events = Utility.GetEventManager();
         var eventController = Utility.GetEventController();
@@ -172,7 +172,7 @@ public class ControllerTests
     public void RevolvingOnTheHeldRightTouchpadScrubsTimeByTheTurnDirectionWithAPulse()
     {
         var play = new Play().Start();
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
         var right = play.Scene.ControllerRight;
         Press(play, right, InputHandler.ButtonMask.Touchpad, Vector2.up);
         play.Loaded();
@@ -203,7 +203,7 @@ public class ControllerTests
         var left = play.Scene.ControllerLeft;
         var belle = play.Scene.BelleII.transform;
         Model(left).renderModelName = Oculus;
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
         play.Frames(20, KeyCode.W);
         var moved = belle.position;
 
@@ -229,7 +229,7 @@ public class ControllerTests
         var play = new Play();
         TextHandler().HighlightColor = Highlight;
         play.Start();
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
 
         PointAt(play, "Active_CDC", false);
         Assert.Equal(Color.white, ColorOf("Active_CDC"));

@@ -197,14 +197,15 @@ public class DisplayTests
         Assert.Same(data.Measurements, saved.Measurements);
         Assert.Same(data.MeasurementTimeStamps, saved.MeasurementTimeStamps);
 
-        var markers = play.Scene.BelleII.transform.Find("DetectorIdentifiers").GetComponent<ParticleSystem>();
+        var markers = new GameObject("Markers").AddComponent<ParticleSystem>();
+        var identifiers = new DetectorIdentifiersManager(markers);
         play.Scene.BelleII.transform.localScale = Vector3.one * 2;
-        play.Scene.DetectorIdentifiersManager.ReceiveData(new List<DetectorIdentifierData>
+        identifiers.ReceiveData(new List<DetectorIdentifierData>
         {
             new DetectorIdentifierData { Position = new Vector3(0.5f, 0, 1) },
             new DetectorIdentifierData { Position = new Vector3(0, 1, 0) }
         });
-        play.Scene.DetectorIdentifiersManager.ReceiveData(new List<DetectorIdentifierData> { new DetectorIdentifierData() });
+        identifiers.ReceiveData(new List<DetectorIdentifierData> { new DetectorIdentifierData() });
         var points = new ParticleSystem.Particle[3];
         Assert.Equal(2, markers.GetParticles(points));
         Near.Points(new[] { new Vector3(1, 0, 2), new Vector3(0, 2, 0) }, points.Take(2).Select(p => p.position));

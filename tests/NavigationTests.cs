@@ -44,7 +44,7 @@ public class NavigationTests
     public void HangarWallsStopAMoveHalfAMetreShortWithAPulseButLeaveMovesFarFromThemAlone()
     {
         var play = new Play().Start();
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
         var pulses = Scene.Device(play.Scene.ControllerLeft).HapticPulses;
         var belle = play.Scene.BelleII.transform;
 

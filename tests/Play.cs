@@ -76,6 +76,16 @@ public class Play
     }
 
     /// <summary>
+    /// Connects or disconnects each controller, as the start program's Left.Connect and Right.Connect do.
+    /// </summary>
+    public Play Connect(bool left, bool right)
+    {
+        Scene.ControllerLeft.GetComponent<SteamVR_TrackedObject>().enabled = left;
+        Scene.ControllerRight.GetComponent<SteamVR_TrackedObject>().enabled = right;
+        return this;
+    }
+
+    /// <summary>
     /// The particle system of the loaded event that draws the given particle type.
     /// </summary>
     public static ParticleSystemController SystemOf(string type)
