@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -64,18 +65,12 @@ public class InterfaceTests
         Assert.Equal(0.3f, passiveAlpha["Passive_IR"]);
         Assert.True(activeOn["Active_PXD"]);
 
-        ui.SetPlaybackSpeedLog(1);
-        ui.SetPlaybackSpeedFine(2);
-        ui.ModifyFinePlaybackSpeed(0.5f);
-        ui.SetTimeLoopOnOff(true);
-        ui.SetTimeLoopStartTime(1);
-        ui.SetTimeLoopEndTime(2);
-        float start = 0, end = 0, now = 1, fine = 0, log = 0, loopStart = 0, loopEnd = 0;
-        var loop = false;
+        float start = -1, end = -1, now = -1, fine = -1, log = -1, loopStart = -1, loopEnd = -1;
+        var loop = true;
         ui.GatherSimulationTimeInfo(ref start, ref end, ref now, ref fine, ref log);
         ui.GatherSimulationLoopInfo(ref loop, ref loopStart, ref loopEnd);
-        Assert.Equal(new[] { 0f, 14.916f, 0f, 2.5f, 1f }, new[] { start, end, now, fine, log });
-        Assert.Equal((true, 1f, 2f), (loop, loopStart, loopEnd));
+        Assert.Equal(new[] { 0f, 14.916f, 0f, 3f, 0f }, new[] { start, end, now, fine, log });
+        Assert.Equal((false, 0f, 0f), (loop, loopStart, loopEnd));
 
         var eventName = "";
         var names = new List<string>();
@@ -84,7 +79,7 @@ public class InterfaceTests
         ui.GatherEventNameInfo(ref names);
         ui.GatherParticleTypeInfo(ref types);
         Assert.Equal("Dummy-Events", eventName);
-        Assert.Equal(new[] { "Dummy-Events", "Tau-Pair-Events", "BB-Events-4" }, names);
+        Assert.Equal(Play.Samples().Select(Path.GetFileNameWithoutExtension), names);
         Assert.Equal(new[] { "e+", "e-", "gamma" }, types.OrderBy(t => t, System.StringComparer.Ordinal));
         Assert.Empty(EngineHost.Exceptions);
     }

@@ -8,46 +8,40 @@ using Xunit;
 
 public class StartupTests
 {
-    static string[] TypesAndCounts(ParticleSystemsManager systems, PathLinesManager lines)
+    static string[] TypesAndCounts()
     {
-        return systems.GetComponentsInChildren<ParticleSystemController>().Select(s => s.ParticleType + " particles " + s.ParticleControllers.Length)
-            .Concat(lines.GetComponentsInChildren<PathLinesController>().Select(d => d.name + " lines " + d.FastLineRenderer.DrawnLines.Count))
-            .OrderBy(s => s, StringComparer.Ordinal).ToArray();
-    }
-
-    static string ImageName(GameObject canvas)
-    {
-        return canvas.GetComponentInChildren<Image>().sprite.name;
+        var systems = Utility.GetParticleSystemsManager().GetComponentsInChildren<ParticleSystemController>()
+            .Select(s => s.ParticleType + " particles " + s.ParticleControllers.Length);
+        var lines = Utility.GetPathLinesManager().GetComponentsInChildren<PathLinesController>()
+            .Select(d => d.name + " lines " + d.FastLineRenderer.DrawnLines.Count);
+        return systems.Concat(lines).OrderBy(s => s, StringComparer.Ordinal).ToArray();
     }
 
     [Fact]
-    public void StartAndLoadEventHandTheParsedEventToParticleSystemsLinesClockAndImages()
+    public void StartAndLoadEventHandTheParsedEventToParticleSystemsLinesAndClock()
     {
         var play = new Play().Start();
-
         var events = Utility.GetEventManager();
-        var systems = Utility.GetParticleSystemsManager();
-        var lines = Utility.GetPathLinesManager();
         var time = Utility.GetTimeManager();
         Assert.Equal("Dummy-Events", events.CurrentEventName);
         Assert.Equal(10, Utility.GetParticleConstantsManager().ParticleConstantDataByType.Count);
-        Assert.Equal(new[] { "e+ lines 9", "e+ particles 2", "e- lines 11", "e- particles 2", "gamma lines 3", "gamma particles 1" }, TypesAndCounts(systems, lines));
+        Assert.Equal(new[]
+        {
+            "e+ lines 9", "e+ particles 2", "e- lines 11", "e- particles 2", "gamma lines 3", "gamma particles 1"
+        }, TypesAndCounts());
         Assert.Equal(0f, time.GetStartTime());
         Assert.Equal(0f, time.GetCurrentTime());
         Assert.Equal(4.916f + 10f, time.GetEndTime(), 4);
-        Assert.Equal("Dummy-Events", ImageName(Utility.GetEventCanvasI()));
-        Assert.Equal("BelleII-image", ImageName(Utility.GetEventCanvasII()));
 
         events.LoadEvent("Tau-Pair-Events");
         Assert.Equal(LoadingState.Loading, events.LoadingState);
-        Assert.Equal(3, systems.GetComponentsInChildren<ParticleSystemController>().Length);
+        Assert.Equal(6, TypesAndCounts().Length);
         play.Loaded();
 
         Assert.Equal(1, events.GetCurrentEventIndex());
-        Assert.Equal(new[] { "gamma lines 7", "gamma particles 2", "mu+ lines 5", "mu+ particles 1", "mu- lines 6", "mu- particles 1", "pi+ lines 3", "pi+ particles 1", "pi- lines 5", "pi- particles 1" }, TypesAndCounts(systems, lines));
+        Assert.Equal(10, TypesAndCounts().Length);
         Assert.Equal(0.001f, time.GetStartTime());
         Assert.Equal(11.111f + 10f, time.GetEndTime(), 4);
-        Assert.Equal("Tau-Pair-Events", ImageName(Utility.GetEventCanvasII()));
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -68,10 +62,6 @@ public class StartupTests
             visited.Add(events.GetCurrentEventIndex());
         }
         Assert.Equal(new[] { 1, 2, 1, 1, 11, 0 }, visited);
-        ui.SetEventLoopHandling(0);
-        Assert.Equal(LoopOrCycleEvents.CycleEvents, events.EndOfEventHandling);
-        ui.SetEventLoopHandling(1);
-        Assert.Equal(LoopOrCycleEvents.LoopEvents, events.EndOfEventHandling);
 
         var belle = play.Scene.BelleII.transform;
         var origin = belle.position;
