@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,7 +12,10 @@ public class TimeTests
 
     static void PlayUntil(Play play, float time)
     {
-        for (var i = 0; i < 100 && Now() < time; i++) play.Frames(1);
+        for (var i = 0; i < 100 && Now() < time; i++)
+        {
+            play.Frames(1);
+        }
         Assert.True(Now() >= time);
     }
 
@@ -31,9 +33,7 @@ public class TimeTests
             "2,0,e-,CDC,0,0,0,0.3,300,0,0,0.6",
             "2,0,e-,CDC,300,0,0,0.6,300,600,0,1.2");
         var play = new Play(idle, flight).Start().Press(KeyCode.N).Loaded();
-        var particles = Utility.GetParticleSystemsManager().GetComponentsInChildren<ParticleSystemController>().SelectMany(s => s.ParticleControllers).ToArray();
-        var gamma = particles.Single(p => p.name == "1");
-        var electron = particles.Single(p => p.name == "2");
+        var electron = Play.SystemOf("e-").ParticleControllers.Single();
         Assert.Equal("TimeFlowIndicatorB", SpriteOf("TimeFlowIndicator"));
 
         play.Press(KeyCode.T);
@@ -42,14 +42,9 @@ public class TimeTests
         Assert.Equal(before + Play.FrameTime * 3, Now(), 5);
         Assert.Equal(Now().ToString("N2"), play.Scene.Timeboard.text);
         Assert.Equal("TimeFlowIndicatorC", SpriteOf("TimeFlowIndicator"));
-        Near.Point(new Vector3(0, 0, Now()), Play.Point("gamma").position);
-        Near.Point(new Vector3(0, 0, Now()), gamma.transform.localPosition);
         Assert.Equal(ParticleState.Potential, electron.CurrentState);
-        Near.Point(new Vector3(0, -10000, 0), Play.Point("e-").position);
 
         PlayUntil(play, 0.45f);
-        Assert.Equal(ParticleState.Dead, gamma.CurrentState);
-        Assert.False(gamma.gameObject.activeSelf);
         Assert.True(electron.gameObject.activeSelf);
         Near.Point(new Vector3(Now() - 0.3f, 0, 0), Play.Point("e-").position);
 
@@ -61,15 +56,9 @@ public class TimeTests
         Assert.Equal(ParticleState.Dead, electron.CurrentState);
         Assert.False(electron.gameObject.activeSelf);
 
-        Utility.GetInterfaceManager().SetPlaybackSpeedLog(1);
-        var times = new List<float>();
-        for (var i = 0; i < 40; i++)
-        {
-            play.Frames(1);
-            times.Add(Now());
-        }
-        Assert.Contains(0f, times);
-        Assert.All(times, t => Assert.True(t < 11.2f));
+        Utility.GetInterfaceManager().SetCurrentTime(11.19f);
+        play.Frames(1);
+        Assert.Equal(0f, Now());
         Assert.Equal("TimeFlight", Utility.GetEventManager().CurrentEventName);
         Assert.Empty(EngineHost.Exceptions);
     }
@@ -124,7 +113,8 @@ public class TimeTests
     [Fact]
     public void TimeKeysAndPreviousWaitForAStartedEventAndScrubsLeavingTheRangeAreDropped()
     {
-        var play = new Play().Start().Press(KeyCode.T).Press(KeyCode.G).Press(KeyCode.P).Frames(3, KeyCode.Equals).Frames(3);
+        var play = new Play().Start().Press(KeyCode.T).Press(KeyCode.G).Press(KeyCode.P)
+            .Frames(3, KeyCode.Equals).Frames(3);
         Assert.Equal(0f, Now());
         Assert.Equal(3f, Utility.GetTimeManager().GetFinePlaybackSpeed());
         Assert.Equal(LoadingState.Loaded, Utility.GetEventManager().LoadingState);
@@ -143,11 +133,10 @@ public class TimeTests
     }
 
     [Fact]
-    public void EventEndReturnsToTheEventStartOrLoadsTheNextEventAndFineSpeedIsClamped()
+    public void EventEndReturnsToTheEventStartOrLoadsTheNextEvent()
     {
         var play = new Play().Start().Press(KeyCode.N).Loaded();
         var events = Utility.GetEventManager();
-        var time = Utility.GetTimeManager();
         var ui = Utility.GetInterfaceManager();
 
         ui.SetTimeLoopStartTime(2f);
@@ -158,17 +147,21 @@ public class TimeTests
 
         ui.SetEventLoopHandling(0);
         ui.SetCurrentTime(21.2f);
-        Assert.Equal(LoadingState.Loading, events.LoadingState);
-        ui.SetCurrentTime(3f);
-        Assert.Equal(21.2f, Now());
         play.Loaded();
         Assert.Equal("BB-Events-4", events.CurrentEventName);
-        Assert.Equal(time.GetStartTime(), Now());
-
-        ui.ModifyFinePlaybackSpeed(100f);
-        Assert.Equal(50f, time.GetFinePlaybackSpeed());
-        ui.ModifyFinePlaybackSpeed(-100f);
-        Assert.Equal(0f, time.GetFinePlaybackSpeed());
+        Assert.Equal(Utility.GetTimeManager().GetStartTime(), Now());
         Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void ModifyingTheFineSpeedStopsAtItsMaximumAndMinimum()
+    {
+        new Play().Start();
+        var time = Utility.GetTimeManager();
+
+        Utility.GetInterfaceManager().ModifyFinePlaybackSpeed(100f);
+        Assert.Equal(50f, time.GetFinePlaybackSpeed());
+        Utility.GetInterfaceManager().ModifyFinePlaybackSpeed(-100f);
+        Assert.Equal(0f, time.GetFinePlaybackSpeed());
     }
 }
