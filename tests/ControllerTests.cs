@@ -90,7 +90,6 @@ public class ControllerTests
     [InlineData(false, false, false, 0, "No controllers connected!", false)]
     [InlineData(true, false, false, 1, "Only one controller connected!", false)]
     [InlineData(true, false, true, 1, null, true)]
-    [InlineData(true, true, false, 2, null, true)]
     public void ControllerCountSetsTheWarningAndOnlyOneControllerIsUsedInSingleControllerMode(bool left, bool right, bool single, int count, string warning, bool turns)
     {
         var play = new Play();

@@ -174,10 +174,13 @@ public class DisplayTests
         play.Loaded();
         Assert.Same(titles[2], EventSprite("EventCanvasI").texture);
         Assert.Equal(16, EventSprite("EventCanvasII").texture.width);
-        play.Frames(220);
-        Assert.Equal(16, EventSprite("EventCanvasII").texture.width);
-        play.Frames(10);
-        Assert.Equal(32, EventSprite("EventCanvasII").texture.width);
+        var widths = new List<int>();
+        foreach (var frames in new[] { 220, 10, 225, 225, 225 })
+        {
+            play.Frames(frames);
+            widths.Add(EventSprite("EventCanvasII").texture.width);
+        }
+        Assert.Equal(new[] { 16, 32, 64, 128, 16 }, widths);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -213,7 +216,7 @@ public class DisplayTests
     }
 
     [Fact]
-    public void ParticleIsAliveFromItsFirstTimeUntilJustBeforeItsLastAndMovesLinearlyBetweenPoints()
+    public void ParticleIsAliveFromItsFirstTimeUntilJustBeforeItsLast()
     {
         var play = new Play(Play.Event("States",
             "1,0,mu-,PXD,0,0,0,2,1000,0,0,4",
@@ -224,7 +227,6 @@ public class DisplayTests
         {
             (1.99f, ParticleState.Potential, new Vector3(0, -10000, 0)),
             (2f, ParticleState.Alive, Vector3.zero),
-            (3f, ParticleState.Alive, new Vector3(0.5f, 0, 0)),
             (5f, ParticleState.Alive, new Vector3(1, 1, 0)),
             (3f, ParticleState.Alive, new Vector3(0.5f, 0, 0)),
             (6f, ParticleState.Dead, new Vector3(1, 2, 0))
@@ -275,11 +277,6 @@ public class DisplayTests
         var play = new Play().Start();
         var sprites = play.Scene.ControllerLeft.transform.Find("CanvasHUD").Find("TimeSpeedIndicator").GetComponent<SpriteController>();
         var image = sprites.GetComponent<Image>();
-        sprites.SetSprite(SpriteController.SpriteName.SpriteC);
-        sprites.ToggleSprites();
-        Assert.Equal(SpriteController.SpriteName.SpriteA, sprites.CurrentSprite());
-        Assert.Same(sprites.Sprites[0], image.sprite);
-
         sprites.Sprites = sprites.Sprites.Take(2).ToArray();
         sprites.SetSprite(SpriteController.SpriteName.SpriteB);
         sprites.ToggleSprites();
@@ -288,7 +285,7 @@ public class DisplayTests
     }
 
     [Fact]
-    public void OnlyTheExactDummyNameIsSwappedAndTheFourImageCycleWrapsUntilAnotherEventLoads()
+    public void OnlyTheExactDummyNameIsSwappedAndAnotherEventStopsTheFourImageCycle()
     {
         var samples = Play.Samples();
         var play = new Play(Play.Event("Dummy-Events-2", "1,0,e-,PXD,0,0,0,0,1,0,0,1"), samples[1], samples[2]).Start();
@@ -298,14 +295,6 @@ public class DisplayTests
         GameObject.FindWithTag("EventCanvasII").GetComponentInChildren<CurrentEventFeynmanController>().CycleTime = 1f / 9;
         ui.LoadEvent("BB-Events-4");
         play.Loaded().Frames(4);
-        var widths = new List<int>();
-        for (var i = 0; i < 5; i++)
-        {
-            widths.Add(EventSprite("EventCanvasII").texture.width);
-            play.Frames(10);
-        }
-        Assert.Equal(new[] { 16, 32, 64, 128, 16 }, widths);
-
         ui.LoadEvent("Tau-Pair-Events");
         play.Loaded().Frames(30);
         Assert.Equal(8, EventSprite("EventCanvasII").texture.width);

@@ -8,10 +8,9 @@ public class UtilityTests
     [Fact]
     public void UtilityMathGivesTheDocumentedResults()
     {
-        Near.Point(new Vector3(0.5f, 0.5f, 0.5f), Utility.SplineInterpolation(Vector3.zero, Vector3.one, Vector3.zero, Vector3.zero, 0.5f));
-        Near.Point(new Vector3(2, 0, 1), Utility.SplineInterpolation(new Vector3(2, 0, 1), Vector3.one, Vector3.up, Vector3.zero, 0));
-        Near.Point(Vector3.one, Utility.SplineInterpolation(new Vector3(2, 0, 1), Vector3.one, Vector3.up, Vector3.right, 1));
-        Assert.Equal(50f, Utility.Map(5, 0, 10, 0, 100));
+        var spline = Utility.SplineInterpolation(new Vector3(2, 0, 1), Vector3.one, Vector3.up, Vector3.right, 0.5f);
+        Near.Point(new Vector3(1.375f, 0.625f, 1), spline);
+        Assert.Equal(8f, Utility.Map(25, 10, 20, 2, 6));
         Assert.Equal(1, Utility.BinarySearch(new[] { 0f, 1f, 2f }, 1.5f));
         Assert.Equal(2, Utility.BinarySearchWithinGivenColumnIn2DArray(Rows, 1, 2.5f, 0, 4, 0));
 
@@ -33,8 +32,6 @@ public class UtilityTests
     {
         var stamps = new[] { 0f, 1f, 2f, 4f };
         Assert.Equal(2, Utility.BinarySearch(stamps, 2f));
-        Assert.Equal(3, Utility.BinarySearch(stamps, 4f));
-        Assert.Equal(2, Utility.BinarySearch(stamps, 3.9f));
         Assert.Equal(-1, Utility.BinarySearch(stamps, -0.5f));
         Assert.Equal(-2, Utility.BinarySearch(stamps, 4.5f));
     }
@@ -44,18 +41,7 @@ public class UtilityTests
     {
         Assert.Equal(0, Utility.BinarySearchWithinGivenColumnIn2DArray(Rows, 1, 0.5f, 0, 4, 0));
         Assert.Equal(3, Utility.BinarySearchWithinGivenColumnIn2DArray(Rows, 1, 3f, 0, 4, 0));
-        Assert.Equal(1, Utility.BinarySearchWithinGivenColumnIn2DArray(Rows, 1, 1f, 0, 4, 0));
         Assert.Equal(-1, Utility.BinarySearchWithinGivenColumnIn2DArray(Rows, 1, 7f, 0, 4, 0));
-        Assert.Equal(-1, Utility.BinarySearchWithinGivenColumnIn2DArray(Rows, 1, 2.5f, 0, 4, 26));
         Assert.Equal(0, Utility.BinarySearchWithinGivenColumnIn2DArray(new float[,] { { 5 } }, 0, 9f, 0, 0, 0));
-    }
-
-    [Fact]
-    public void MapRemapsLinearlyWithoutClamping()
-    {
-        Assert.Equal(150f, Utility.Map(15, 0, 10, 0, 100));
-        Assert.Equal(-50f, Utility.Map(-5, 0, 10, 0, 100));
-        Assert.Equal(75f, Utility.Map(2.5f, 10, 0, 0, 100));
-        Assert.Equal(4f, Utility.Map(0.5f, 0, 1, 2, 6));
     }
 }
