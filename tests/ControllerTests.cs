@@ -73,7 +73,8 @@ public class ControllerTests
             play.Frames(1);
         }
         Near.Point(new Vector3(4 * 0.01f * 500 * 2.5f * Play.FrameTime, 0, 0), belle.position, 1e-3f);
-        Near.Turn(Quaternion.AngleAxis(-4 * 0.625f, Vector3.up) * Quaternion.AngleAxis(45, Vector3.forward), belle.localRotation);
+        var turn = Quaternion.AngleAxis(-4 * 0.625f, Vector3.up) * Quaternion.AngleAxis(45, Vector3.forward);
+        Near.Turn(turn, belle.localRotation);
 
         var enclosure = belle.Find("Enclosure").gameObject;
         var enclosureShown = enclosure.activeSelf;
@@ -90,7 +91,8 @@ public class ControllerTests
     [InlineData(false, false, false, 0, "No controllers connected!", false)]
     [InlineData(true, false, false, 1, "Only one controller connected!", false)]
     [InlineData(true, false, true, 1, null, true)]
-    public void ControllerCountSetsTheWarningAndOnlyOneControllerIsUsedInSingleControllerMode(bool left, bool right, bool single, int count, string warning, bool turns)
+    public void ControllerCountSetsTheWarningAndOnlyOneControllerIsUsedInSingleControllerMode(
+        bool left, bool right, bool single, int count, string warning, bool turns)
     {
         var play = new Play();
         play.Scene.AppController.GetComponent<ControllManager>().SingleControllerMode = single;
@@ -113,7 +115,8 @@ public class ControllerTests
     [Theory]
     [InlineData(true, 2, 1.25f)]
     [InlineData(false, 1, 0f)]
-    public void AnOculusModelNameGivesTheButtonLayoutOnlyIfItIsTheFirstNameRead(bool oculusAtFirstConnection, int eventAfterTrigger, float stickScrub)
+    public void AnOculusModelNameGivesTheButtonLayoutOnlyIfItIsTheFirstNameRead(
+        bool oculusAtFirstConnection, int eventAfterTrigger, float stickScrub)
     {
         var play = new Play().Start();
         var left = play.Scene.ControllerLeft;
@@ -183,7 +186,8 @@ public class ControllerTests
         foreach (var degrees in new[] { 210, 240, 270, 240 })
         {
             var angle = degrees * Mathf.Deg2Rad;
-            Scene.Device(right).SetState(InputHandler.ButtonMask.Touchpad, new Vector2((float)System.Math.Sin(angle), (float)System.Math.Cos(angle)));
+            var pad = new Vector2((float)System.Math.Sin(angle), (float)System.Math.Cos(angle));
+            Scene.Device(right).SetState(InputHandler.ButtonMask.Touchpad, pad);
             play.Frames(1);
         }
         Assert.Equal(start + 2 * 1.5f * 1.25f * 0.25f, time.GetCurrentTime(), 4);

@@ -12,7 +12,8 @@ public class DisplayTests
     static GameObject Section(string name)
     {
         var models = Utility.GetModelManager();
-        return (models.ActiveModelsParent.transform.Find(name) ?? models.PassiveModelsParent.transform.Find(name)).gameObject;
+        var active = models.ActiveModelsParent.transform.Find(name);
+        return (active ?? models.PassiveModelsParent.transform.Find(name)).gameObject;
     }
 
     static Material SectionMaterial(string name)
@@ -35,7 +36,8 @@ public class DisplayTests
         play.Scene.BelleII.transform.localScale = Vector3.one * 2;
         play.Start();
 
-        var drawers = Utility.GetPathLinesManager().transform.Cast<Transform>().Select(t => t.GetComponent<PathLinesController>()).ToDictionary(d => d.name);
+        var drawers = Utility.GetPathLinesManager().transform.Cast<Transform>()
+            .Select(t => t.GetComponent<PathLinesController>()).ToDictionary(d => d.name);
         var muon = drawers["mu-"].FastLineRenderer.DrawnLines;
         Assert.Equal(new[] { "e-", "mu-" }, drawers.Keys.OrderBy(k => k));
         Near.Points(new[] { Vector3.zero, new Vector3(0.2f, 0, 0) }, muon.Select(l => l.Start));
@@ -113,7 +115,10 @@ public class DisplayTests
         }
 
         models.HighlightDetector("ARICH");
-        var arich = new[] { SectionMaterial("Active_ARICH_AerogelSupport"), SectionMaterial("Active_ARICH_ModuleWindow") };
+        var arich = new[]
+        {
+            SectionMaterial("Active_ARICH_AerogelSupport"), SectionMaterial("Active_ARICH_ModuleWindow")
+        };
         Assert.All(arich, m => Assert.True(m.IsKeywordEnabled("_EMISSION")));
         Assert.All(arich, m => Assert.Equal(new Color(0.3f, 0.3f, 0.3f), m.GetColor("_EmissionColor")));
         Assert.False(SectionMaterial("Active_CDC").IsKeywordEnabled("_EMISSION"));
@@ -193,8 +198,8 @@ public class DisplayTests
         saved.SetFromParticleData(4, 1.5f, data);
         Assert.Equal(new object[] { 4, 1.5f, 2, 0, "e+", data.SpriteColor, 0f, 4.564f }, new object[]
         {
-            saved.Index, saved.TimeSaved, saved.TrackId, saved.ParentTrackId, saved.ParticleType, saved.SpriteColor,
-            saved.FirstTime, saved.LastTime
+            saved.Index, saved.TimeSaved, saved.TrackId, saved.ParentTrackId, saved.ParticleType,
+            saved.SpriteColor, saved.FirstTime, saved.LastTime
         });
         Near.Point(new Vector3(-0.978711f, -0.855642f, -0.39f), saved.FinalPosition);
         Assert.Same(data.Measurements, saved.Measurements);
@@ -211,7 +216,8 @@ public class DisplayTests
         identifiers.ReceiveData(new List<DetectorIdentifierData> { new DetectorIdentifierData() });
         var points = new ParticleSystem.Particle[3];
         Assert.Equal(2, markers.GetParticles(points));
-        Near.Points(new[] { new Vector3(1, 0, 2), new Vector3(0, 2, 0) }, points.Take(2).Select(p => p.position));
+        var positions = points.Take(2).Select(p => p.position);
+        Near.Points(new[] { new Vector3(1, 0, 2), new Vector3(0, 2, 0) }, positions);
         Assert.All(points.Take(2), p => Assert.Equal(0.1f, p.startSize));
     }
 
@@ -256,8 +262,9 @@ public class DisplayTests
         var material = SectionMaterial("Passive_IR");
         Func<object[]> mode = () => new object[]
         {
-            material.GetFloat("_Mode"), material.GetFloat("_SrcBlend"), material.GetFloat("_DstBlend"), material.GetFloat("_ZWrite"),
-            material.IsKeywordEnabled("_ALPHATEST_ON"), material.IsKeywordEnabled("_ALPHABLEND_ON"),
+            material.GetFloat("_Mode"), material.GetFloat("_SrcBlend"), material.GetFloat("_DstBlend"),
+            material.GetFloat("_ZWrite"), material.IsKeywordEnabled("_ALPHATEST_ON"),
+            material.IsKeywordEnabled("_ALPHABLEND_ON"),
             material.IsKeywordEnabled("_ALPHAPREMULTIPLY_ON"), material.renderQueue, material.color.a
         };
         material.EnableKeyword("_ALPHATEST_ON");
@@ -275,7 +282,8 @@ public class DisplayTests
     public void ToggleSpritesWrapsByTheNumberOfSprites()
     {
         var play = new Play().Start();
-        var sprites = play.Scene.ControllerLeft.transform.Find("CanvasHUD").Find("TimeSpeedIndicator").GetComponent<SpriteController>();
+        var hud = play.Scene.ControllerLeft.transform.Find("CanvasHUD");
+        var sprites = hud.Find("TimeSpeedIndicator").GetComponent<SpriteController>();
         var image = sprites.GetComponent<Image>();
         sprites.Sprites = sprites.Sprites.Take(2).ToArray();
         sprites.SetSprite(SpriteController.SpriteName.SpriteB);
@@ -288,11 +296,13 @@ public class DisplayTests
     public void OnlyTheExactDummyNameIsSwappedAndAnotherEventStopsTheFourImageCycle()
     {
         var samples = Play.Samples();
-        var play = new Play(Play.Event("Dummy-Events-2", "1,0,e-,PXD,0,0,0,0,1,0,0,1"), samples[1], samples[2]).Start();
+        var dummy = Play.Event("Dummy-Events-2", "1,0,e-,PXD,0,0,0,0,1,0,0,1");
+        var play = new Play(dummy, samples[1], samples[2]).Start();
         var ui = Utility.GetInterfaceManager();
         Assert.Null(EventSprite("EventCanvasII"));
 
-        GameObject.FindWithTag("EventCanvasII").GetComponentInChildren<CurrentEventFeynmanController>().CycleTime = 1f / 9;
+        var canvas = GameObject.FindWithTag("EventCanvasII");
+        canvas.GetComponentInChildren<CurrentEventFeynmanController>().CycleTime = 1f / 9;
         ui.LoadEvent("BB-Events-4");
         play.Loaded().Frames(4);
         ui.LoadEvent("Tau-Pair-Events");

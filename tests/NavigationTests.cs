@@ -22,7 +22,8 @@ public class NavigationTests
         play.Frames(9, KeyCode.W, KeyCode.A, KeyCode.X, KeyCode.R, KeyCode.Q);
         play.Frames(3, KeyCode.S, KeyCode.D, KeyCode.Z, KeyCode.F, KeyCode.E);
         Near.Point(new Vector3(6 * Step, 3 * Step, 6 * Step), belle.position);
-        Near.Turn(Quaternion.AngleAxis(3, Vector3.up) * Quaternion.AngleAxis(42, Vector3.forward), belle.localRotation);
+        var turn = Quaternion.AngleAxis(3, Vector3.up) * Quaternion.AngleAxis(42, Vector3.forward);
+        Near.Turn(turn, belle.localRotation);
 
         play.Press(KeyCode.C);
         Assert.Equal(!enclosureShown, enclosure.activeSelf);
@@ -70,9 +71,16 @@ public class NavigationTests
     public void GamepadLogsEachButtonPressOnceAndEachNonZeroAxisEveryFrame()
     {
         var play = new Play().Start();
-        var buttons = new[] { "XboxA", "XboxB", "XboxX", "XboxY", "XboxLeftJoystickClick", "XboxRightJoystickClick", "XboxSelect", "XboxStart" };
-        var axes = new[] { "XboxLeftJoystickX", "XboxLeftJoystickY", "XboxRightJoystickX", "XboxRightJoystickY", "XboxDPadX", "XboxDPadY", "XboxLeftBumper", "XboxLeftTrigger", "XboxRightTrigger" }
-            .ToDictionary(a => a, a => 0.5f);
+        var buttons = new[]
+        {
+            "XboxA", "XboxB", "XboxX", "XboxY", "XboxLeftJoystickClick", "XboxRightJoystickClick",
+            "XboxSelect", "XboxStart"
+        };
+        var axes = new[]
+        {
+            "XboxLeftJoystickX", "XboxLeftJoystickY", "XboxRightJoystickX", "XboxRightJoystickY", "XboxDPadX",
+            "XboxDPadY", "XboxLeftBumper", "XboxLeftTrigger", "XboxRightTrigger"
+        }.ToDictionary(a => a, a => 0.5f);
         var console = Console.Out;
         var log = new StringWriter();
         Console.SetOut(log);
@@ -80,7 +88,8 @@ public class NavigationTests
         {
             Input.SetFrame(new KeyCode[0], buttons, axes);
             EngineHost.Tick(Play.FrameTime);
-            Input.SetFrame(new KeyCode[0], buttons, new Dictionary<string, float> { { "XboxDPadX", -1f }, { "XboxDPadY", 0f } });
+            var dpad = new Dictionary<string, float> { { "XboxDPadX", -1f }, { "XboxDPadY", 0f } };
+            Input.SetFrame(new KeyCode[0], buttons, dpad);
             EngineHost.Tick(Play.FrameTime);
         }
         finally
@@ -92,10 +101,12 @@ public class NavigationTests
         Assert.Equal(new[]
         {
             "input xbox_A: True", "input xbox_B: True", "input xbox_X: True", "input xbox_Y: True",
-            "input xbox_leftjoystick_X: 0.5", "input xbox_leftjoystick_Y: 0.5", "input xbox_leftjoystick_click: True",
-            "input xbox_rightjoystick_X: 0.5", "input xbox_rightjoystick_Y: 0.5", "input xbox_rightjoystick_click: True",
+            "input xbox_leftjoystick_X: 0.5", "input xbox_leftjoystick_Y: 0.5",
+            "input xbox_leftjoystick_click: True", "input xbox_rightjoystick_X: 0.5",
+            "input xbox_rightjoystick_Y: 0.5", "input xbox_rightjoystick_click: True",
             "input xbox_dpad_X: 0.5", "input xbox_dpad_Y: 0.5", "input xbox_leftbumper axis value: 0.5",
-            "input xbox_lefttrigger: 0.5", "input xbox_righttrigger: 0.5", "input xbox_select: True", "input xbox_start: True",
+            "input xbox_lefttrigger: 0.5", "input xbox_righttrigger: 0.5", "input xbox_select: True",
+            "input xbox_start: True",
             "input xbox_dpad_X: -1"
         }, lines);
         Assert.Empty(EngineHost.Exceptions);

@@ -31,13 +31,17 @@ public class Play
             .Select(e => Path.Combine(System.AppContext.BaseDirectory, "events", e + ".csv")).ToArray();
     }
 
-    /// <summary>Writes an event file from rows under a header, named after the event.</summary>
+    /// <summary>
+    /// Writes an event file from rows under a header, named after the event.
+    /// </summary>
     public static string Event(string name, params string[] rows)
     {
         var dir = Path.Combine(Path.GetTempPath(), "event-display-tests");
         Directory.CreateDirectory(dir);
         var path = Path.Combine(dir, name + ".csv");
-        File.WriteAllText(path, "trackId,parentTrackId,particleType,detectorName,preX,preY,preZ,preTime,postX,postY,postZ,postTime\n" + string.Join("\n", rows));
+        var header = "trackId,parentTrackId,particleType,detectorName,preX,preY,preZ,preTime,"
+            + "postX,postY,postZ,postTime\n";
+        File.WriteAllText(path, header + string.Join("\n", rows));
         return path;
     }
 
@@ -57,13 +61,17 @@ public class Play
         return this;
     }
 
-    /// <summary>One frame with the keys held, then one without, so each key is pressed once.</summary>
+    /// <summary>
+    /// One frame with the keys held, then one without, so each key is pressed once.
+    /// </summary>
     public Play Press(params KeyCode[] keys)
     {
         return Frames(1, keys).Frames(1);
     }
 
-    /// <summary>Runs frames until the event reader's thread has handed its data over.</summary>
+    /// <summary>
+    /// Runs frames until the event reader's thread has handed its data over.
+    /// </summary>
     public Play Loaded()
     {
         for (var i = 0; i < 500 && Utility.GetEventManager().LoadingState != LoadingState.Loaded; i++)

@@ -27,7 +27,8 @@ public class StartupTests
         Assert.Equal(10, Utility.GetParticleConstantsManager().ParticleConstantDataByType.Count);
         Assert.Equal(new[]
         {
-            "e+ lines 9", "e+ particles 2", "e- lines 11", "e- particles 2", "gamma lines 3", "gamma particles 1"
+            "e+ lines 9", "e+ particles 2", "e- lines 11", "e- particles 2", "gamma lines 3",
+            "gamma particles 1"
         }, TypesAndCounts());
         Assert.Equal(0f, time.GetStartTime());
         Assert.Equal(0f, time.GetCurrentTime());

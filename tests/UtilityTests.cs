@@ -8,7 +8,8 @@ public class UtilityTests
     [Fact]
     public void UtilityMathGivesTheDocumentedResults()
     {
-        var spline = Utility.SplineInterpolation(new Vector3(2, 0, 1), Vector3.one, Vector3.up, Vector3.right, 0.5f);
+        var spline = Utility.SplineInterpolation(
+            new Vector3(2, 0, 1), Vector3.one, Vector3.up, Vector3.right, 0.5f);
         Near.Point(new Vector3(1.375f, 0.625f, 1), spline);
         Assert.Equal(8f, Utility.Map(25, 10, 20, 2, 6));
         Assert.Equal(1, Utility.BinarySearch(new[] { 0f, 1f, 2f }, 1.5f));
