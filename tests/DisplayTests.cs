@@ -222,7 +222,7 @@ public class DisplayTests
     }
 
     [Fact]
-    public void ParticleIsAliveFromItsFirstTimeUntilJustBeforeItsLast()
+    public void ParticleIsAliveFromItsFirstTimeUntilJustBeforeItsLastAndFindsItsSegmentAfterAStepBack()
     {
         var play = new Play(Play.Event("States",
             "1,0,mu-,PXD,0,0,0,2,1000,0,0,4",
@@ -264,8 +264,8 @@ public class DisplayTests
         {
             material.GetFloat("_Mode"), material.GetFloat("_SrcBlend"), material.GetFloat("_DstBlend"),
             material.GetFloat("_ZWrite"), material.IsKeywordEnabled("_ALPHATEST_ON"),
-            material.IsKeywordEnabled("_ALPHABLEND_ON"),
-            material.IsKeywordEnabled("_ALPHAPREMULTIPLY_ON"), material.renderQueue, material.color.a
+            material.IsKeywordEnabled("_ALPHABLEND_ON"), material.IsKeywordEnabled("_ALPHAPREMULTIPLY_ON"),
+            material.renderQueue, material.color.a
         };
         material.EnableKeyword("_ALPHATEST_ON");
         material.EnableKeyword("_ALPHAPREMULTIPLY_ON");

@@ -158,10 +158,11 @@ public class TimeTests
     {
         new Play().Start();
         var time = Utility.GetTimeManager();
+        var ui = Utility.GetInterfaceManager();
 
-        Utility.GetInterfaceManager().ModifyFinePlaybackSpeed(100f);
+        ui.ModifyFinePlaybackSpeed(100f);
         Assert.Equal(50f, time.GetFinePlaybackSpeed());
-        Utility.GetInterfaceManager().ModifyFinePlaybackSpeed(-100f);
+        ui.ModifyFinePlaybackSpeed(-100f);
         Assert.Equal(0f, time.GetFinePlaybackSpeed());
     }
 }
