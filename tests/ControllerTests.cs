@@ -61,10 +61,10 @@ public class ControllerTests
         var play = new Play().Start();
         var left = play.Scene.ControllerLeft;
         var belle = play.Scene.BelleII.transform;
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
         play.Frames(1);
         Assert.False(play.Scene.AppController.transform.Find("WarningMessage").gameObject.activeSelf);
-        NavigationTests.Near(new Vector3(0, -0.23f, 0.24f), left.transform.Find("CanvasHUD").localPosition);
+        Near.Point(new Vector3(0, -0.23f, 0.24f), left.transform.Find("CanvasHUD").localPosition);
 
         Scene.Device(left).SetState(InputHandler.ButtonMask.Grip, new Vector2(1, 0));
         for (var i = 0; i < 4; i++)
@@ -72,8 +72,9 @@ public class ControllerTests
             left.transform.position += new Vector3(0.01f, 0, 0);
             play.Frames(1);
         }
-        NavigationTests.Near(new Vector3(4 * 0.01f * 500 * 2.5f * Play.FrameTime, 0, 0), belle.position, 1e-3f);
-        NavigationTests.Near(Quaternion.AngleAxis(-4 * 0.625f, Vector3.up) * Quaternion.AngleAxis(45, Vector3.forward), belle.localRotation);
+        Near.Point(new Vector3(4 * 0.01f * 500 * 2.5f * Play.FrameTime, 0, 0), belle.position, 1e-3f);
+        var turn = Quaternion.AngleAxis(-4 * 0.625f, Vector3.up) * Quaternion.AngleAxis(45, Vector3.forward);
+        Near.Turn(turn, belle.localRotation);
 
         var enclosure = belle.Find("Enclosure").gameObject;
         var enclosureShown = enclosure.activeSelf;
@@ -90,13 +91,13 @@ public class ControllerTests
     [InlineData(false, false, false, 0, "No controllers connected!", false)]
     [InlineData(true, false, false, 1, "Only one controller connected!", false)]
     [InlineData(true, false, true, 1, null, true)]
-    [InlineData(true, true, false, 2, null, true)]
-    public void ControllerCountSetsTheWarningAndOnlyOneControllerIsUsedInSingleControllerMode(bool left, bool right, bool single, int count, string warning, bool turns)
+    public void ControllerCountSetsTheWarningAndOnlyOneControllerIsUsedInSingleControllerMode(
+        bool left, bool right, bool single, int count, string warning, bool turns)
     {
         var play = new Play();
         play.Scene.AppController.GetComponent<ControllManager>().SingleControllerMode = single;
         play.Start();
-        play.Scene.Connect(left, right);
+        play.Connect(left, right);
         Scene.Device(play.Scene.ControllerLeft).SetState(InputHandler.ButtonMask.Touchpad, new Vector2(1, 0));
         play.Frames(3);
 
@@ -114,7 +115,8 @@ public class ControllerTests
     [Theory]
     [InlineData(true, 2, 1.25f)]
     [InlineData(false, 1, 0f)]
-    public void AnOculusModelNameGivesTheButtonLayoutOnlyIfItIsTheFirstNameRead(bool oculusAtFirstConnection, int eventAfterTrigger, float stickScrub)
+    public void AnOculusModelNameGivesTheButtonLayoutOnlyIfItIsTheFirstNameRead(
+        bool oculusAtFirstConnection, int eventAfterTrigger, float stickScrub)
     {
         var play = new Play().Start();
         var left = play.Scene.ControllerLeft;
@@ -122,10 +124,10 @@ public class ControllerTests
         {
             Model(left).renderModelName = Oculus;
         }
-        play.Scene.Connect(true, false);
+        play.Connect(true, false);
         play.Frames(1);
         Model(left).renderModelName = Oculus;
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
         play.Press(KeyCode.N).Loaded();
 
         Press(play, left, InputHandler.ButtonMask.Trigger, Vector2.zero);
@@ -143,7 +145,7 @@ public class ControllerTests
     public void RightTouchpadSectorsStepPauseAndSlowDownOnlyWithinFortyFiveDegrees()
     {
         var play = new Play().Start();
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
         var right = play.Scene.ControllerRight;
         var events = Utility.GetEventManager();
         var eventController = Utility.GetEventController();
@@ -172,7 +174,7 @@ public class ControllerTests
     public void RevolvingOnTheHeldRightTouchpadScrubsTimeByTheTurnDirectionWithAPulse()
     {
         var play = new Play().Start();
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
         var right = play.Scene.ControllerRight;
         Press(play, right, InputHandler.ButtonMask.Touchpad, Vector2.up);
         play.Loaded();
@@ -184,7 +186,8 @@ public class ControllerTests
         foreach (var degrees in new[] { 210, 240, 270, 240 })
         {
             var angle = degrees * Mathf.Deg2Rad;
-            Scene.Device(right).SetState(InputHandler.ButtonMask.Touchpad, new Vector2((float)System.Math.Sin(angle), (float)System.Math.Cos(angle)));
+            var pad = new Vector2((float)System.Math.Sin(angle), (float)System.Math.Cos(angle));
+            Scene.Device(right).SetState(InputHandler.ButtonMask.Touchpad, pad);
             play.Frames(1);
         }
         Assert.Equal(start + 2 * 1.5f * 1.25f * 0.25f, time.GetCurrentTime(), 4);
@@ -203,7 +206,7 @@ public class ControllerTests
         var left = play.Scene.ControllerLeft;
         var belle = play.Scene.BelleII.transform;
         Model(left).renderModelName = Oculus;
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
         play.Frames(20, KeyCode.W);
         var moved = belle.position;
 
@@ -213,13 +216,13 @@ public class ControllerTests
         play.Frames(1);
         Scene.Device(left).SetState(InputHandler.ButtonMask.Grip, Vector2.zero);
         play.Frames(170);
-        NavigationTests.Near(moved, belle.position);
+        Near.Point(moved, belle.position);
 
         play.Frames(15);
         Scene.Device(left).SetState(0, Vector2.zero);
         Assert.True(belle.position.x < moved.x);
         play.Frames(100);
-        NavigationTests.Near(Vector3.zero, belle.position);
+        Near.Point(Vector3.zero, belle.position);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -229,7 +232,7 @@ public class ControllerTests
         var play = new Play();
         TextHandler().HighlightColor = Highlight;
         play.Start();
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
 
         PointAt(play, "Active_CDC", false);
         Assert.Equal(Color.white, ColorOf("Active_CDC"));

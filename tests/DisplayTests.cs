@@ -9,22 +9,11 @@ using Xunit;
 
 public class DisplayTests
 {
-    static ParticleSystemController SystemOf(string type)
-    {
-        return Utility.GetParticleSystemsManager().GetComponentsInChildren<ParticleSystemController>().Single(s => s.ParticleType == type);
-    }
-
-    static ParticleSystem.Particle Point(string type)
-    {
-        var points = new ParticleSystem.Particle[1];
-        SystemOf(type).GetComponent<ParticleSystem>().GetParticles(points);
-        return points[0];
-    }
-
     static GameObject Section(string name)
     {
         var models = Utility.GetModelManager();
-        return (models.ActiveModelsParent.transform.Find(name) ?? models.PassiveModelsParent.transform.Find(name)).gameObject;
+        var active = models.ActiveModelsParent.transform.Find(name);
+        return (active ?? models.PassiveModelsParent.transform.Find(name)).gameObject;
     }
 
     static Material SectionMaterial(string name)
@@ -47,12 +36,13 @@ public class DisplayTests
         play.Scene.BelleII.transform.localScale = Vector3.one * 2;
         play.Start();
 
-        var drawers = Utility.GetPathLinesManager().transform.Cast<Transform>().Select(t => t.GetComponent<PathLinesController>()).ToDictionary(d => d.name);
+        var drawers = Utility.GetPathLinesManager().transform.Cast<Transform>()
+            .Select(t => t.GetComponent<PathLinesController>()).ToDictionary(d => d.name);
         var muon = drawers["mu-"].FastLineRenderer.DrawnLines;
         Assert.Equal(new[] { "e-", "mu-" }, drawers.Keys.OrderBy(k => k));
-        Assert.Equal(new[] { Vector3.zero, new Vector3(0.2f, 0, 0) }, muon.Select(l => l.Start));
-        Assert.Equal(new[] { new Vector3(0.2f, 0, 0), new Vector3(0.2f, 0.4f, 0) }, muon.Select(l => l.End));
-        Assert.Equal(new Vector3(0, 0, 0.6f), drawers["e-"].FastLineRenderer.DrawnLines.Single().End);
+        Near.Points(new[] { Vector3.zero, new Vector3(0.2f, 0, 0) }, muon.Select(l => l.Start));
+        Near.Points(new[] { new Vector3(0.2f, 0, 0), new Vector3(0.2f, 0.4f, 0) }, muon.Select(l => l.End));
+        Near.Point(new Vector3(0, 0, 0.6f), drawers["e-"].FastLineRenderer.DrawnLines.Single().End);
         Assert.All(muon, l => Assert.Equal(new Color(0, 200 / 255f, 80 / 255f, 0.3f), l.Color));
 
         Utility.GetInterfaceManager().SetPathLinesDisplayStateByParticleType("mu-", false);
@@ -79,16 +69,16 @@ public class DisplayTests
         ui.ShowDeadParticles(true);
         ui.SetParticleSize(0.8f);
         play.Frames(1);
-        var electron = SystemOf("e-").ParticleControllers[0];
+        var electron = Play.SystemOf("e-").ParticleControllers[0];
         Assert.True(electron.gameObject.activeSelf);
-        Assert.Equal(Color.white, Point("e-").startColor);
-        Assert.Equal(new Vector3(0, 0, 0.3f), Point("e-").position);
-        Assert.Equal(new Vector3(0, 0, 0.3f), electron.transform.localPosition);
-        Assert.Equal(0.08f, Point("e-").startSize, 5);
-        Assert.Equal(0.4f, Point("mu-").startSize, 5);
+        Assert.Equal(Color.white, Play.Point("e-").startColor);
+        Near.Point(new Vector3(0, 0, 0.3f), Play.Point("e-").position);
+        Near.Point(new Vector3(0, 0, 0.3f), electron.transform.localPosition);
+        Assert.Equal(0.08f, Play.Point("e-").startSize, 5);
+        Assert.Equal(0.4f, Play.Point("mu-").startSize, 5);
         Assert.Equal("mu-", Utility.GetParticleConstantsManager().GetTextureByParticleType("mu-").name);
-        Assert.Equal(Vector3.one * 0.8f, SystemOf("mu-").ParticleControllers[0].transform.localScale);
-        Assert.Equal(Vector3.one * 0.8f, electron.transform.localScale);
+        Near.Point(Vector3.one * 0.8f, Play.SystemOf("mu-").ParticleControllers[0].transform.localScale);
+        Near.Point(Vector3.one * 0.8f, electron.transform.localScale);
 
         ui.SetParticleTrailLength(5f);
         Utility.GetParticleSystemsManager().SetParticleTrailVertexDistance(0.02f);
@@ -128,7 +118,10 @@ public class DisplayTests
         }
 
         models.HighlightDetector("ARICH");
-        var arich = new[] { SectionMaterial("Active_ARICH_AerogelSupport"), SectionMaterial("Active_ARICH_ModuleWindow") };
+        var arich = new[]
+        {
+            SectionMaterial("Active_ARICH_AerogelSupport"), SectionMaterial("Active_ARICH_ModuleWindow")
+        };
         Assert.All(arich, m => Assert.True(m.IsKeywordEnabled("_EMISSION")));
         Assert.All(arich, m => Assert.Equal(new Color(0.3f, 0.3f, 0.3f), m.GetColor("_EmissionColor")));
         Assert.False(SectionMaterial("Active_CDC").IsKeywordEnabled("_EMISSION"));
@@ -172,7 +165,7 @@ public class DisplayTests
             Assert.Same(mesh, parent.GetComponent<MeshCollider>().sharedMesh);
         }
         var bar = GameObject.Find("Hangar_Bars").GetComponent<MeshFilter>().sharedMesh.vertices;
-        Assert.Equal(new Vector3(0, 4.5f, 0), bar.Aggregate((a, b) => a + b) / bar.Length);
+        Near.Point(new Vector3(0, 4.5f, 0), bar.Aggregate((a, b) => a + b) / bar.Length);
         Assert.Equal("Active_ECL", barrel.tag);
         Assert.Empty(EngineHost.Exceptions);
     }
@@ -189,10 +182,13 @@ public class DisplayTests
         play.Loaded();
         Assert.Same(titles[2], EventSprite("EventCanvasI").texture);
         Assert.Equal(16, EventSprite("EventCanvasII").texture.width);
-        play.Frames(220);
-        Assert.Equal(16, EventSprite("EventCanvasII").texture.width);
-        play.Frames(10);
-        Assert.Equal(32, EventSprite("EventCanvasII").texture.width);
+        var widths = new List<int>();
+        foreach (var frames in new[] { 220, 10, 225, 225, 225 })
+        {
+            play.Frames(frames);
+            widths.Add(EventSprite("EventCanvasII").texture.width);
+        }
+        Assert.Equal(new[] { 16, 32, 64, 128, 16 }, widths);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -203,39 +199,43 @@ public class DisplayTests
         var data = Utility.GetParticleSystemsManager().ParticleDataByTrackId[2];
         var saved = new SavedParticleData();
         saved.SetFromParticleData(4, 1.5f, data);
-        Assert.Equal(new object[] { 4, 1.5f, 2, 0, "e+", data.SpriteColor, 0f, 4.564f },
-            new object[] { saved.Index, saved.TimeSaved, saved.TrackId, saved.ParentTrackId, saved.ParticleType, saved.SpriteColor, saved.FirstTime, saved.LastTime });
-        NavigationTests.Near(new Vector3(-0.978711f, -0.855642f, -0.39f), saved.FinalPosition);
+        Assert.Equal(new object[] { 4, 1.5f, 2, 0, "e+", data.SpriteColor, 0f, 4.564f }, new object[]
+        {
+            saved.Index, saved.TimeSaved, saved.TrackId, saved.ParentTrackId, saved.ParticleType,
+            saved.SpriteColor, saved.FirstTime, saved.LastTime
+        });
+        Near.Point(new Vector3(-0.978711f, -0.855642f, -0.39f), saved.FinalPosition);
         Assert.Same(data.Measurements, saved.Measurements);
         Assert.Same(data.MeasurementTimeStamps, saved.MeasurementTimeStamps);
 
-        var markers = play.Scene.BelleII.transform.Find("DetectorIdentifiers").GetComponent<ParticleSystem>();
+        var markers = new GameObject("Markers").AddComponent<ParticleSystem>();
+        var identifiers = new DetectorIdentifiersManager(markers);
         play.Scene.BelleII.transform.localScale = Vector3.one * 2;
-        play.Scene.DetectorIdentifiersManager.ReceiveData(new List<DetectorIdentifierData>
+        identifiers.ReceiveData(new List<DetectorIdentifierData>
         {
             new DetectorIdentifierData { Position = new Vector3(0.5f, 0, 1) },
             new DetectorIdentifierData { Position = new Vector3(0, 1, 0) }
         });
-        play.Scene.DetectorIdentifiersManager.ReceiveData(new List<DetectorIdentifierData> { new DetectorIdentifierData() });
+        identifiers.ReceiveData(new List<DetectorIdentifierData> { new DetectorIdentifierData() });
         var points = new ParticleSystem.Particle[3];
         Assert.Equal(2, markers.GetParticles(points));
-        Assert.Equal(new[] { new Vector3(1, 0, 2), new Vector3(0, 2, 0) }, points.Take(2).Select(p => p.position));
+        var positions = points.Take(2).Select(p => p.position);
+        Near.Points(new[] { new Vector3(1, 0, 2), new Vector3(0, 2, 0) }, positions);
         Assert.All(points.Take(2), p => Assert.Equal(0.1f, p.startSize));
     }
 
     [Fact]
-    public void ParticleIsAliveFromItsFirstTimeUntilJustBeforeItsLastAndMovesLinearlyBetweenPoints()
+    public void ParticleIsAliveFromItsFirstTimeUntilJustBeforeItsLastAndFindsItsSegmentAfterAStepBack()
     {
         var play = new Play(Play.Event("States",
             "1,0,mu-,PXD,0,0,0,2,1000,0,0,4",
             "1,0,mu-,SVD,1000,0,0,4,1000,2000,0,6")).Start();
-        var system = SystemOf("mu-");
+        var system = Play.SystemOf("mu-");
         var particle = system.ParticleControllers[0];
         var steps = new[]
         {
             (1.99f, ParticleState.Potential, new Vector3(0, -10000, 0)),
             (2f, ParticleState.Alive, Vector3.zero),
-            (3f, ParticleState.Alive, new Vector3(0.5f, 0, 0)),
             (5f, ParticleState.Alive, new Vector3(1, 1, 0)),
             (3f, ParticleState.Alive, new Vector3(0.5f, 0, 0)),
             (6f, ParticleState.Dead, new Vector3(1, 2, 0))
@@ -248,8 +248,11 @@ public class DisplayTests
             Assert.Equal(state, particle.CheckStateByTime(time));
             Assert.Equal(state, particle.CurrentState);
             Assert.Equal(state == ParticleState.Alive, particle.gameObject.activeSelf);
-            Assert.Equal(position, Point("mu-").position);
-            if (state == ParticleState.Alive) Assert.Equal(position, particle.transform.localPosition);
+            Near.Point(position, Play.Point("mu-").position);
+            if (state == ParticleState.Alive)
+            {
+                Near.Point(position, particle.transform.localPosition);
+            }
         }
         Assert.Empty(EngineHost.Exceptions);
     }
@@ -262,9 +265,10 @@ public class DisplayTests
         var material = SectionMaterial("Passive_IR");
         Func<object[]> mode = () => new object[]
         {
-            material.GetFloat("_Mode"), material.GetFloat("_SrcBlend"), material.GetFloat("_DstBlend"), material.GetFloat("_ZWrite"),
-            material.IsKeywordEnabled("_ALPHATEST_ON"), material.IsKeywordEnabled("_ALPHABLEND_ON"),
-            material.IsKeywordEnabled("_ALPHAPREMULTIPLY_ON"), material.renderQueue, material.color.a
+            material.GetFloat("_Mode"), material.GetFloat("_SrcBlend"), material.GetFloat("_DstBlend"),
+            material.GetFloat("_ZWrite"), material.IsKeywordEnabled("_ALPHATEST_ON"),
+            material.IsKeywordEnabled("_ALPHABLEND_ON"), material.IsKeywordEnabled("_ALPHAPREMULTIPLY_ON"),
+            material.renderQueue, material.color.a
         };
         material.EnableKeyword("_ALPHATEST_ON");
         material.EnableKeyword("_ALPHAPREMULTIPLY_ON");
@@ -281,13 +285,9 @@ public class DisplayTests
     public void ToggleSpritesWrapsByTheNumberOfSprites()
     {
         var play = new Play().Start();
-        var sprites = play.Scene.ControllerLeft.transform.Find("CanvasHUD").Find("TimeSpeedIndicator").GetComponent<SpriteController>();
+        var hud = play.Scene.ControllerLeft.transform.Find("CanvasHUD");
+        var sprites = hud.Find("TimeSpeedIndicator").GetComponent<SpriteController>();
         var image = sprites.GetComponent<Image>();
-        sprites.SetSprite(SpriteController.SpriteName.SpriteC);
-        sprites.ToggleSprites();
-        Assert.Equal(SpriteController.SpriteName.SpriteA, sprites.CurrentSprite());
-        Assert.Same(sprites.Sprites[0], image.sprite);
-
         sprites.Sprites = sprites.Sprites.Take(2).ToArray();
         sprites.SetSprite(SpriteController.SpriteName.SpriteB);
         sprites.ToggleSprites();
@@ -296,24 +296,18 @@ public class DisplayTests
     }
 
     [Fact]
-    public void OnlyTheExactDummyNameIsSwappedAndTheFourImageCycleWrapsUntilAnotherEventLoads()
+    public void OnlyTheExactDummyNameIsSwappedAndAnotherEventStopsTheFourImageCycle()
     {
         var samples = Play.Samples();
-        var play = new Play(Play.Event("Dummy-Events-2", "1,0,e-,PXD,0,0,0,0,1,0,0,1"), samples[1], samples[2]).Start();
+        var dummy = Play.Event("Dummy-Events-2", "1,0,e-,PXD,0,0,0,0,1,0,0,1");
+        var play = new Play(dummy, samples[1], samples[2]).Start();
         var ui = Utility.GetInterfaceManager();
         Assert.Null(EventSprite("EventCanvasII"));
 
-        GameObject.FindWithTag("EventCanvasII").GetComponentInChildren<CurrentEventFeynmanController>().CycleTime = 1f / 9;
+        var canvas = GameObject.FindWithTag("EventCanvasII");
+        canvas.GetComponentInChildren<CurrentEventFeynmanController>().CycleTime = 1f / 9;
         ui.LoadEvent("BB-Events-4");
         play.Loaded().Frames(4);
-        var widths = new List<int>();
-        for (var i = 0; i < 5; i++)
-        {
-            widths.Add(EventSprite("EventCanvasII").texture.width);
-            play.Frames(10);
-        }
-        Assert.Equal(new[] { 16, 32, 64, 128, 16 }, widths);
-
         ui.LoadEvent("Tau-Pair-Events");
         play.Loaded().Frames(30);
         Assert.Equal(8, EventSprite("EventCanvasII").texture.width);

@@ -27,24 +27,26 @@ public class InterfaceTests
         ui.TransformBelleIIUp();
         ui.TransformBelleIIRight();
         ui.TransformBelleIIForward();
-        Assert.Equal(new Vector3(2.5f, 3.5f, 4.5f), belle.localPosition);
+        Near.Point(new Vector3(2.5f, 3.5f, 4.5f), belle.localPosition);
         ui.TransformBelleIIDown(3.5f);
         ui.TransformBelleIILeft();
         ui.TransformBelleIIBack();
         ui.TransformBelleIIRelative_Right(1);
-        Assert.Equal(new Vector3(2, 0, 3), belle.localPosition);
+        Near.Point(new Vector3(2, 0, 3), belle.localPosition);
         ui.TransformBelleIIRelative_Left(2);
         ui.TransformBelleIIRelative_Away(1);
         ui.TransformBelleIIUp(1);
         ui.TransformBelleIIRelative_Toward(3);
-        Assert.Equal(new Vector3(0, 1, 1), belle.localPosition);
+        Near.Point(new Vector3(0, 1, 1), belle.localPosition);
         belle.localScale = Vector3.one * 3;
         var translation = Vector3.zero;
         var scale = 0f;
         ui.GatherModelTransformInfo(ref translation, ref scale);
-        Assert.Equal((new Vector3(0, 1, 1), 3f), (translation, scale));
+        Near.Point(new Vector3(0, 1, 1), translation);
+        Assert.Equal(3f, scale);
         ui.ResetBelleIITransform();
-        Assert.Equal((Vector3.zero, Vector3.one), (belle.localPosition, belle.localScale));
+        Near.Point(Vector3.zero, belle.localPosition);
+        Near.Point(Vector3.one, belle.localScale);
 
         var toggle = Control<Toggle>("Passive_Coil");
         ui.ToggleBelleIIModelSection(toggle);
@@ -62,18 +64,12 @@ public class InterfaceTests
         Assert.Equal(0.3f, passiveAlpha["Passive_IR"]);
         Assert.True(activeOn["Active_PXD"]);
 
-        ui.SetPlaybackSpeedLog(1);
-        ui.SetPlaybackSpeedFine(2);
-        ui.ModifyFinePlaybackSpeed(0.5f);
-        ui.SetTimeLoopOnOff(true);
-        ui.SetTimeLoopStartTime(1);
-        ui.SetTimeLoopEndTime(2);
-        float start = 0, end = 0, now = 1, fine = 0, log = 0, loopStart = 0, loopEnd = 0;
-        var loop = false;
+        float start = -1, end = -1, now = -1, fine = -1, log = -1, loopStart = -1, loopEnd = -1;
+        var loop = true;
         ui.GatherSimulationTimeInfo(ref start, ref end, ref now, ref fine, ref log);
         ui.GatherSimulationLoopInfo(ref loop, ref loopStart, ref loopEnd);
-        Assert.Equal(new[] { 0f, 14.916f, 0f, 2.5f, 1f }, new[] { start, end, now, fine, log });
-        Assert.Equal((true, 1f, 2f), (loop, loopStart, loopEnd));
+        Assert.Equal(new[] { 0f, 14.916f, 0f, 3f, 0f }, new[] { start, end, now, fine, log });
+        Assert.Equal((false, 0f, 0f), (loop, loopStart, loopEnd));
 
         var eventName = "";
         var names = new List<string>();

@@ -9,17 +9,6 @@ public class NavigationTests
 {
     const float Step = 2.5f * Play.FrameTime;
 
-    public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-4f)
-    {
-        Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + " but was " + actual);
-    }
-
-    public static void Near(Quaternion expected, Quaternion actual)
-    {
-        Near(expected * Vector3.right, actual * Vector3.right);
-        Near(expected * Vector3.up, actual * Vector3.up);
-    }
-
     [Fact]
     public void KeysMoveTurnAndCutAwayTheDetectorVBringsItBackOverAHundredFramesAndEscapeQuits()
     {
@@ -32,8 +21,9 @@ public class NavigationTests
 
         play.Frames(9, KeyCode.W, KeyCode.A, KeyCode.X, KeyCode.R, KeyCode.Q);
         play.Frames(3, KeyCode.S, KeyCode.D, KeyCode.Z, KeyCode.F, KeyCode.E);
-        Near(new Vector3(6 * Step, 3 * Step, 6 * Step), belle.position);
-        Near(Quaternion.AngleAxis(3, Vector3.up) * Quaternion.AngleAxis(42, Vector3.forward), belle.localRotation);
+        Near.Point(new Vector3(6 * Step, 3 * Step, 6 * Step), belle.position);
+        var turn = Quaternion.AngleAxis(3, Vector3.up) * Quaternion.AngleAxis(42, Vector3.forward);
+        Near.Turn(turn, belle.localRotation);
 
         play.Press(KeyCode.C);
         Assert.Equal(!enclosureShown, enclosure.activeSelf);
@@ -42,8 +32,8 @@ public class NavigationTests
         play.Press(KeyCode.V).Frames(97);
         Assert.True(Vector3.Distance(Vector3.zero, belle.position) > 1e-3f);
         play.Frames(1);
-        Near(Vector3.zero, belle.position);
-        Near(Quaternion.identity, belle.localRotation);
+        Near.Point(Vector3.zero, belle.position);
+        Near.Turn(Quaternion.identity, belle.localRotation);
 
         Assert.False(EngineHost.QuitRequested);
         play.Frames(1, KeyCode.Escape);
@@ -55,12 +45,12 @@ public class NavigationTests
     public void HangarWallsStopAMoveHalfAMetreShortWithAPulseButLeaveMovesFarFromThemAlone()
     {
         var play = new Play().Start();
-        play.Scene.Connect(true, true);
+        play.Connect(true, true);
         var pulses = Scene.Device(play.Scene.ControllerLeft).HapticPulses;
         var belle = play.Scene.BelleII.transform;
 
         play.Frames(100, KeyCode.S, KeyCode.A, KeyCode.Z);
-        Near(new Vector3(-100 * Step, -50 * Step, 100 * Step), belle.position, 1e-3f);
+        Near.Point(new Vector3(-100 * Step, -50 * Step, 100 * Step), belle.position, 1e-3f);
         Assert.Empty(pulses);
 
         play.Frames(120, KeyCode.S, KeyCode.A, KeyCode.Z);
@@ -81,9 +71,16 @@ public class NavigationTests
     public void GamepadLogsEachButtonPressOnceAndEachNonZeroAxisEveryFrame()
     {
         var play = new Play().Start();
-        var buttons = new[] { "XboxA", "XboxB", "XboxX", "XboxY", "XboxLeftJoystickClick", "XboxRightJoystickClick", "XboxSelect", "XboxStart" };
-        var axes = new[] { "XboxLeftJoystickX", "XboxLeftJoystickY", "XboxRightJoystickX", "XboxRightJoystickY", "XboxDPadX", "XboxDPadY", "XboxLeftBumper", "XboxLeftTrigger", "XboxRightTrigger" }
-            .ToDictionary(a => a, a => 0.5f);
+        var buttons = new[]
+        {
+            "XboxA", "XboxB", "XboxX", "XboxY", "XboxLeftJoystickClick", "XboxRightJoystickClick",
+            "XboxSelect", "XboxStart"
+        };
+        var axes = new[]
+        {
+            "XboxLeftJoystickX", "XboxLeftJoystickY", "XboxRightJoystickX", "XboxRightJoystickY", "XboxDPadX",
+            "XboxDPadY", "XboxLeftBumper", "XboxLeftTrigger", "XboxRightTrigger"
+        }.ToDictionary(a => a, a => 0.5f);
         var console = Console.Out;
         var log = new StringWriter();
         Console.SetOut(log);
@@ -91,7 +88,8 @@ public class NavigationTests
         {
             Input.SetFrame(new KeyCode[0], buttons, axes);
             EngineHost.Tick(Play.FrameTime);
-            Input.SetFrame(new KeyCode[0], buttons, new Dictionary<string, float> { { "XboxDPadX", -1f }, { "XboxDPadY", 0f } });
+            var dpad = new Dictionary<string, float> { { "XboxDPadX", -1f }, { "XboxDPadY", 0f } };
+            Input.SetFrame(new KeyCode[0], buttons, dpad);
             EngineHost.Tick(Play.FrameTime);
         }
         finally
@@ -103,10 +101,12 @@ public class NavigationTests
         Assert.Equal(new[]
         {
             "input xbox_A: True", "input xbox_B: True", "input xbox_X: True", "input xbox_Y: True",
-            "input xbox_leftjoystick_X: 0.5", "input xbox_leftjoystick_Y: 0.5", "input xbox_leftjoystick_click: True",
-            "input xbox_rightjoystick_X: 0.5", "input xbox_rightjoystick_Y: 0.5", "input xbox_rightjoystick_click: True",
+            "input xbox_leftjoystick_X: 0.5", "input xbox_leftjoystick_Y: 0.5",
+            "input xbox_leftjoystick_click: True", "input xbox_rightjoystick_X: 0.5",
+            "input xbox_rightjoystick_Y: 0.5", "input xbox_rightjoystick_click: True",
             "input xbox_dpad_X: 0.5", "input xbox_dpad_Y: 0.5", "input xbox_leftbumper axis value: 0.5",
-            "input xbox_lefttrigger: 0.5", "input xbox_righttrigger: 0.5", "input xbox_select: True", "input xbox_start: True",
+            "input xbox_lefttrigger: 0.5", "input xbox_righttrigger: 0.5", "input xbox_select: True",
+            "input xbox_start: True",
             "input xbox_dpad_X: -1"
         }, lines);
         Assert.Empty(EngineHost.Exceptions);
@@ -123,7 +123,7 @@ public class NavigationTests
         foreach (var tag in new[] { "EventCanvasI", "EventCanvasII" })
         {
             var canvas = GameObject.FindWithTag(tag).transform;
-            Near((canvas.position - camera.position).normalized, canvas.forward);
+            Near.Point((canvas.position - camera.position).normalized, canvas.forward);
         }
         foreach (var controller in new[] { play.Scene.ControllerLeft, play.Scene.ControllerRight })
         {
