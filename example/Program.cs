@@ -21,14 +21,20 @@ public static class Program
         "Radiative-Bhabha-Events", "Charm-Events", "B-Events"
     };
 
+    /// <summary>
+    /// The paths of the sample event files copied beside the program, in SampleEvents' order.
+    /// </summary>
+    public static string[] SampleEventFiles()
+    {
+        return SampleEvents.Select(e => Path.Combine(AppContext.BaseDirectory, "events", e + ".csv"))
+            .ToArray();
+    }
+
     public static int Main(string[] args)
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        var eventFiles = args.Length > 0
-            ? args
-            : SampleEvents.Select(e => Path.Combine(AppContext.BaseDirectory, "events", e + ".csv"))
-                .ToArray();
+        var eventFiles = args.Length > 0 ? args : SampleEventFiles();
         var scene = Scene.Build(eventFiles);
         EngineHost.Begin();
 

@@ -298,7 +298,7 @@ public class DisplayTests
     [Fact]
     public void OnlyTheExactDummyNameIsSwappedAndAnotherEventStopsTheFourImageCycle()
     {
-        var samples = Play.Samples();
+        var samples = Program.SampleEventFiles();
         var dummy = Play.Event("Dummy-Events-2", "1,0,e-,PXD,0,0,0,0,1,0,0,1");
         var play = new Play(dummy, samples[1], samples[2]).Start();
         var ui = Utility.GetInterfaceManager();

@@ -22,13 +22,7 @@ public class Play
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        Scene = Scene.Build(events.Length > 0 ? events : Samples());
-    }
-
-    public static string[] Samples()
-    {
-        return Program.SampleEvents
-            .Select(e => Path.Combine(System.AppContext.BaseDirectory, "events", e + ".csv")).ToArray();
+        Scene = Scene.Build(events.Length > 0 ? events : Program.SampleEventFiles());
     }
 
     /// <summary>
