@@ -203,6 +203,12 @@ public class EventController : MonoBehaviour
             ToggleTime();
         }
 
+        // Slow motion is switched off, so its speed and damping are undone.
+        if (_slowMo)
+        {
+            ToggleSlowMotion();
+        }
+
         // Index 0 serves as the reset event.
         _eventManager.LoadEvent(0);
         _freshScene = true;

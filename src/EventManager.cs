@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -94,15 +95,14 @@ public class EventManager : MonoBehaviour
     /// </summary>
     public void StartPreviousEvent()
     {
-        // This comparison is always true for valid indices, so from index 0 the call passes -1 and
-        // LoadEvent only logs it.
-        if (_currentEventIndex - 1 < EventCsvFiles.Length)
+        // From index 0 this wraps to the last event.
+        if (_currentEventIndex - 1 >= 0)
         {
             LoadEvent(_currentEventIndex - 1);
         }
         else
         {
-            LoadEvent(0);
+            LoadEvent(EventCsvFiles.Length - 1);
         }
     }
 
@@ -146,12 +146,10 @@ public class EventManager : MonoBehaviour
             return;
         }
         
-        // Set before the index check, so an invalid index leaves the state Loading and later loads
-        // are refused.
-        LoadingState = LoadingState.Loading;
-
         if (eventIndex >= 0)
         {
+            // Set only for a valid index, so an invalid one leaves the state as it was.
+            LoadingState = LoadingState.Loading;
             CurrentEventName = EventCsvFiles[eventIndex].name;
             Debug.Log("loading event: " + CurrentEventName);
 
@@ -164,7 +162,8 @@ public class EventManager : MonoBehaviour
             _particlesDataByParentTrackId.Clear();
 
             _currentEventIndex = eventIndex;
-            var csvFileRows = EventCsvFiles[eventIndex].text.Split('\n');
+            // Empty rows, such as the one a final newline leaves, are dropped.
+            var csvFileRows = EventCsvFiles[eventIndex].text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             // Parsing runs off the main thread; the shared fields are read by Update only after
             // IsAlive becomes false.
             _readingThread = new Thread(() => { ReadEventCSV(ref csvFileRows); });
@@ -187,9 +186,9 @@ public class EventManager : MonoBehaviour
 
     public void Update()
     {
-        // Polling IsAlive assumes LoadEvent has already made a thread; _bEventDataDistributed
-        // makes the hand-off run once per load.
-        if (LoadEventOnStart && !_readingThread.IsAlive && !_bEventDataDistributed)
+        // Waits for LoadEvent to have made a thread; _bEventDataDistributed makes the hand-off run
+        // once per load.
+        if (_readingThread != null && !_readingThread.IsAlive && !_bEventDataDistributed)
         {
             BEventDataLoaded = true;
             
@@ -303,6 +302,7 @@ public class EventManager : MonoBehaviour
         // first identify number of measurements per particle trajectory
         //  --> take the number of rows read
         var rowsPerTrack = new Dictionary<int, int>();
+        var firstRowPerTrack = new Dictionary<int, int>();
         // Sentinel for no track yet; a real track id of -99999 would be merged into the empty
         // start.
         var currentTrackId = -99999;
@@ -312,7 +312,6 @@ public class EventManager : MonoBehaviour
         for (var i = 1; i < csvFileRows.Length; ++i)
         {
             var fields = csvFileRows[i];
-            // A trailing empty line, as left by a final newline in the split, makes this throw.
             var trackId = int.Parse(fields.Substring(0, fields.IndexOf(',')));
             if (trackId == currentTrackId)
             {
@@ -330,6 +329,7 @@ public class EventManager : MonoBehaviour
                 }
 
                 currentTrackId = trackId;
+                firstRowPerTrack.Add(trackId, i);
                 measurementsPerCurrentTrack = 1;
             }
         }
@@ -343,8 +343,7 @@ public class EventManager : MonoBehaviour
         // -------- now prepare everything for the track construction --------
         // first define the order of the particle tracks to be constructed
         var ascendingTrackIds = rowsPerTrack.Keys.ToList();
-        // Rows are read in ascending id order with one running rowIndex, so the file must list
-        // tracks in ascending id order to match.
+        // Tracks are built in ascending id order, each from its own first row in the file.
         ascendingTrackIds.Sort();
 
         // the convertUnitFactor specifies how to convert from the csv file units (mm) into the units used
@@ -355,9 +354,9 @@ public class EventManager : MonoBehaviour
         const float convertUnitFactor = 0.001f;
 
         // Create Measurement data for all particles of the event
-        var rowIndex = 1;
         foreach (var curTrackId in ascendingTrackIds)
         {
+            var rowIndex = firstRowPerTrack[curTrackId];
             // prepare particle data for the current track
             var trackLength = rowsPerTrack[curTrackId];
             var curParticleData =
@@ -381,16 +380,16 @@ public class EventManager : MonoBehaviour
                 curMeasurement.ParticleType = fields[2];
                 curMeasurement.DetectorName = fields[3];
 
-                curMeasurement.PrePoint.x = float.Parse(fields[4]) * convertUnitFactor;
-                curMeasurement.PrePoint.y = float.Parse(fields[5]) * convertUnitFactor;
-                curMeasurement.PrePoint.z = float.Parse(fields[6]) * convertUnitFactor;
+                curMeasurement.PrePoint.x = float.Parse(fields[4], CultureInfo.InvariantCulture) * convertUnitFactor;
+                curMeasurement.PrePoint.y = float.Parse(fields[5], CultureInfo.InvariantCulture) * convertUnitFactor;
+                curMeasurement.PrePoint.z = float.Parse(fields[6], CultureInfo.InvariantCulture) * convertUnitFactor;
                 // Times are not unit-converted, only positions.
-                curMeasurement.PreTime = float.Parse(fields[7]);
+                curMeasurement.PreTime = float.Parse(fields[7], CultureInfo.InvariantCulture);
 
-                curMeasurement.PostPoint.x = float.Parse(fields[8]) * convertUnitFactor;
-                curMeasurement.PostPoint.y = float.Parse(fields[9]) * convertUnitFactor;
-                curMeasurement.PostPoint.z = float.Parse(fields[10]) * convertUnitFactor;
-                curMeasurement.PostTime = float.Parse(fields[11]);
+                curMeasurement.PostPoint.x = float.Parse(fields[8], CultureInfo.InvariantCulture) * convertUnitFactor;
+                curMeasurement.PostPoint.y = float.Parse(fields[9], CultureInfo.InvariantCulture) * convertUnitFactor;
+                curMeasurement.PostPoint.z = float.Parse(fields[10], CultureInfo.InvariantCulture) * convertUnitFactor;
+                curMeasurement.PostTime = float.Parse(fields[11], CultureInfo.InvariantCulture);
 
                 curMeasurement.Position = curMeasurement.PrePoint;
                 // Each measurement is placed at its pre point; the post point is used only for the

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Assertions;
 
@@ -40,7 +41,8 @@ public class ParticleConstantsManager : MonoBehaviour
     {
         // Splits on '\n' only, so a table saved with CRLF endings leaves a trailing '\r' on the
         // last field of every row.
-        string[] lines = ParticleConstantsDataFile.text.Split("\n"[0]);
+        // Empty lines, such as the one a final newline leaves, are dropped.
+        string[] lines = ParticleConstantsDataFile.text.Split(new[] { "\n"[0] }, StringSplitOptions.RemoveEmptyEntries);
         // The header row fixes the column count; a later row with more fields than the header
         // overflows the array, while fewer fields leave null cells.
         int lengthOfRows = lines[0].Split(',').Length;
@@ -86,8 +88,8 @@ public class ParticleConstantsManager : MonoBehaviour
 
             // some BelleII-specific fields:
 
-            float mass = Convert.ToSingle(csvData[i, 4]);
-            float charge = Convert.ToSingle(csvData[i, 5]);
+            float mass = Convert.ToSingle(csvData[i, 4], CultureInfo.InvariantCulture);
+            float charge = Convert.ToSingle(csvData[i, 5], CultureInfo.InvariantCulture);
 
             var colorValueR = csvData[i, 7];
             var colorValueG = csvData[i, 8];
@@ -98,10 +100,9 @@ public class ParticleConstantsManager : MonoBehaviour
             _thisColor.r = 0;
             _thisColor.g = 0;
             _thisColor.b = 0;
-            // Colour is read only when the blue field has at least two characters, so a
-            // single-digit blue such as "5", or an empty one, leaves the colour black. Example:
-            // 255,128,0 becomes (1, 0.502, 0).
-            if (colorValueB.Length > 1)
+            // Colour is read only when the blue field is not empty; an empty one leaves the colour
+            // black. Example: 255,128,0 becomes (1, 0.502, 0).
+            if (colorValueB.Length > 0)
             {
                 _thisColor.r = (Convert.ToSingle(colorValueR)) / 255;
                 _thisColor.g = (Convert.ToSingle(colorValueG)) / 255;
@@ -111,10 +112,9 @@ public class ParticleConstantsManager : MonoBehaviour
             _thisColor.a = 1;
 
                 
-            // The duplicate check uses the abbreviated type but the entry below is stored under
-            // the full type, so two rows sharing a full type but differing in abbreviation make
-            // Add throw.
-            if (!particlesByAbbreviatedType.ContainsKey(abbreviatedType))
+            // The entry is stored under the full type, so a later row with the same full type is
+            // skipped.
+            if (!particlesByAbbreviatedType.ContainsKey(particleType))
             {
 
                 ParticleTypeConstants thisParticle = new ParticleTypeConstants

@@ -34,6 +34,7 @@ public class StartupTests
         Assert.Equal(0f, time.GetCurrentTime());
         Assert.Equal(4.916f + 10f, time.GetEndTime(), 4);
 
+        events.LoadEventOnStart = false;
         events.LoadEvent("Tau-Pair-Events");
         Assert.Equal(LoadingState.Loading, events.LoadingState);
         Assert.Equal(6, TypesAndCounts().Length);
@@ -67,6 +68,7 @@ public class StartupTests
         var origin = belle.position;
         var hud = play.Scene.Timeboard.transform.parent.gameObject;
         var speedSprite = GameObject.FindWithTag("TimeSpeedIndicator").GetComponent<Image>();
+        var fineSpeed = Utility.GetTimeManager().GetFinePlaybackSpeed();
         play.Press(KeyCode.T).Press(KeyCode.G).Frames(20, KeyCode.W);
         Assert.True(hud.activeSelf);
         Assert.True(Vector3.Distance(origin, belle.position) > 1e-3f);
@@ -80,8 +82,13 @@ public class StartupTests
         Assert.Equal(0f, Utility.GetTimeManager().GetCurrentTime());
         Assert.False(hud.activeSelf);
         Assert.Equal("TimeSpeedIndicatorA", speedSprite.sprite.name);
+        Assert.Equal(fineSpeed, Utility.GetTimeManager().GetFinePlaybackSpeed());
+        Assert.Equal(0.25f, Utility.GetEventController().TimeDamping);
         Near.Point(origin, belle.position);
         Assert.True(belle.Find("Enclosure").gameObject.activeSelf);
+        events.StartPreviousEvent();
+        play.Loaded();
+        Assert.Equal(11, events.GetCurrentEventIndex());
         ui.LoadEvent("K-Pair-Events");
         play.Loaded().Press(KeyCode.N).Loaded();
         Assert.Equal(1, events.GetCurrentEventIndex());
@@ -98,6 +105,10 @@ public class StartupTests
         events.LoadEvent(2);
         play.Loaded();
         Assert.Equal("Tau-Pair-Events", events.CurrentEventName);
+        events.LoadEvent(-1);
+        events.LoadEvent(2);
+        play.Loaded();
+        Assert.Equal("BB-Events-4", events.CurrentEventName);
 
         var log = new StringWriter();
         var console = Console.Out;
@@ -112,7 +123,7 @@ public class StartupTests
         }
         Assert.Contains("invalid event name, could not load event: No-Such-Events", log.ToString());
         Assert.Equal(LoadingState.Loaded, events.LoadingState);
-        Assert.Equal(1, events.GetCurrentEventIndex());
+        Assert.Equal(2, events.GetCurrentEventIndex());
         Assert.Empty(EngineHost.Exceptions);
     }
 }
