@@ -15,14 +15,18 @@ public class DetectorIdentifierData
 public class DetectorIdentifiersManager : MonoBehaviour
 {
     /// <summary>
-    /// Only set in the constructor; a component added by Unity does not use it, so the field stays
-    /// null in that case.
+    /// Set in the constructor; a component added by Unity takes the particle system on its own
+    /// object instead.
     /// </summary>
-    private readonly ParticleSystem _detectorIdentifiers;
+    private ParticleSystem _detectorIdentifiers;
     private ParticleSystem.Particle[] _points;
     private GameObject BelleII;
     private bool _initialized;
     public GameObject MyGo;
+
+    public DetectorIdentifiersManager()
+    {
+    }
 
     public DetectorIdentifiersManager(ParticleSystem detectorIdentifiers)
     {
@@ -73,5 +77,9 @@ public class DetectorIdentifiersManager : MonoBehaviour
     private void InitializeObjectReferences()
     {
         BelleII = Utility.GetBelleIIObject();
+        if (!_detectorIdentifiers)
+        {
+            _detectorIdentifiers = GetComponent<ParticleSystem>();
+        }
     }
 }

@@ -166,7 +166,7 @@ public class ParticleSystemController : MonoBehaviour
                         _points[i].startSize = 0.5f * _currentParticleScale;
                         particleController.SetScale(_currentParticleScale);
                         _hasBeenScaledAlready[i] = true;
-                        if (i == _particlesData.Length - 1)
+                        if (_hasBeenScaledAlready.All(scaled => scaled))
                         {
                             _allParticlesScaled = true;
                         }
@@ -230,7 +230,7 @@ public class ParticleSystemController : MonoBehaviour
                         _points[i].startSize = 0.1f * _currentParticleScale;
                         ParticleControllers[i].SetScale(_currentParticleScale);
                         _hasBeenScaledAlready[i] = true;
-                        if (i == _particlesData.Length - 1)
+                        if (_hasBeenScaledAlready.All(scaled => scaled))
                         {
                             _allParticlesScaled = true;
                         }

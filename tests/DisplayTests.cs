@@ -59,6 +59,7 @@ public class DisplayTests
     public void ParticleSizeDeadParticlesTrailSettingsAndTrailsFollowTheUi()
     {
         var play = new Play(Play.Event("Trails",
+            "0,0,mu-,PXD,0,0,0,0.5,100,0,0,1",
             "1,0,mu-,PXD,0,0,0,0,100,0,0,1",
             "2,0,e-,CDC,0,0,0,0,0,0,300,0.5")).Start();
         var ui = Utility.GetInterfaceManager();
@@ -66,6 +67,7 @@ public class DisplayTests
 
         ui.SetCurrentTime(0.75f);
         play.Frames(1);
+        Assert.Equal(0.5f * 0.35f, Play.Point("mu-").startSize, 5);
         ui.ShowDeadParticles(true);
         ui.SetParticleSize(0.8f);
         play.Frames(1);
@@ -209,7 +211,7 @@ public class DisplayTests
         Assert.Same(data.MeasurementTimeStamps, saved.MeasurementTimeStamps);
 
         var markers = new GameObject("Markers").AddComponent<ParticleSystem>();
-        var identifiers = new DetectorIdentifiersManager(markers);
+        var identifiers = markers.gameObject.AddComponent<DetectorIdentifiersManager>();
         play.Scene.BelleII.transform.localScale = Vector3.one * 2;
         identifiers.ReceiveData(new List<DetectorIdentifierData>
         {
