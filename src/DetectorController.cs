@@ -233,9 +233,12 @@ public class DetectorController : MonoBehaviour
 
     public void ResetPosition()
     {
-        // Started by name so the coroutine can be found by the same string; this path does not
-        // check _resettingScene, unlike ResetScene.
-        StartCoroutine("MoveToOriginalPositon");
+        // Started by name so the coroutine can be found by the same string; like ResetScene, it
+        // starts no second reset while one is running.
+        if (!_resettingScene)
+        {
+            StartCoroutine("MoveToOriginalPositon");
+        }
     }
 
     private IEnumerator MoveToOriginalPositon()

@@ -6,8 +6,8 @@ public class DisableControllerShadows : MonoBehaviour
 
     private void Update()
     {
-        // The flag is set after the first mesh is found, so the search repeats every frame until
-        // the controller model has loaded its parts.
+        // The flag is set once every part has its mesh, so the search repeats every frame until
+        // the controller model has loaded all its parts.
         if (!_shadowsSwitchedOff)
         {
             SwitchOffControllerShadows();
@@ -18,6 +18,7 @@ public class DisableControllerShadows : MonoBehaviour
     {
         // Manually add the name of each controller part and it should be removed
         string[] parts = new[] { "body", "trigger", "trackpad", "lgrip", "rgrip", "sys_button", "button", "led", "trackpad_touch" };
+        _shadowsSwitchedOff = true;
 
         foreach (var part in parts)
         {
@@ -28,11 +29,10 @@ public class DisableControllerShadows : MonoBehaviour
                 if (mesh)
                 {
                     mesh.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-                    // One switched part is enough to stop the search; parts that load later keep
-                    // casting shadows.
-                    _shadowsSwitchedOff = true;
+                    continue;
                 }
             }
+            _shadowsSwitchedOff = false;
         }
     }
 }

@@ -191,7 +191,7 @@ public class InputHandler : MonoBehaviour
 		var z = a.x * _touchpadInput.y - a.y * _touchpadInput.x;  // cross product of new and old touchpad input z-value
 		var angle = Vector2.SignedAngle(_touchpadInput, a);
 		var velocity = 0.0f;
-		if (!Mathf.Approximately(z, 0f) && (57.29578f * Mathf.Abs(angle)) > 10)
+		if (!Mathf.Approximately(z, 0f) && Mathf.Abs(angle) > 10)
 		{
 			_devices[index].TriggerHapticPulse(150, EVRButtonId.k_EButton_Axis0);
 			velocity = 1.5f * Mathf.Sign(angle);

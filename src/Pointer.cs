@@ -22,8 +22,8 @@ public class Pointer : MonoBehaviour
 
     void Start()
     {
-        // When Activated is false at Start, the pointer beam is never built, so turning it on
-        // later would make Update use a null _pointer.
+        // When Activated is false at Start, the pointer beam is built by the first Update after it
+        // is turned on.
         if(!Activated) return;
 
         _holder = new GameObject();
@@ -57,6 +57,11 @@ public class Pointer : MonoBehaviour
             if (!_controller)
             {
                 _controller = GetComponent<SteamVR_TrackedController>();
+            }
+
+            if (!_pointer)
+            {
+                Start();
             }
 
             if (_controller.triggerPressed)

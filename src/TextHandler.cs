@@ -132,6 +132,12 @@ public class TextHandler : MonoBehaviour
         for (int i = 0; i < objects.Length; i++)
         {
             Renderer interactiveRenderer = objects[i].GetComponent<Renderer>();
+            // The highlighted copy that the objects share is destroyed before the original is
+            // put back.
+            if (i == 0)
+            {
+                Destroy(interactiveRenderer.sharedMaterial);
+            }
             // Every object with the tag gets the first object's material back, so parts that had
             // different materials end up sharing one.
             interactiveRenderer.material = _originalMaterial;

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 // Responsible for the translation of Belle II
@@ -13,6 +14,7 @@ public class TransformManager : MonoBehaviour
     /// </summary>
     private Vector3 _originalPosition;
     private Vector3 _originalScale;
+    private Vector3 _originalCameraScale;
 
 
     private readonly float _buttonTranslationAmount = 1.5f;
@@ -24,6 +26,7 @@ public class TransformManager : MonoBehaviour
 
         _originalPosition = _belleIiTransform.localPosition;
         _originalScale = _belleIiTransform.localScale;
+        _originalCameraScale = _cameraTransform.localScale;
     }
 
     // Update is called once per frame
@@ -33,8 +36,9 @@ public class TransformManager : MonoBehaviour
 
     public void SetBelleIIXTranslation(string val)
     {
-        // float.Parse uses the current culture and throws on text that is empty or not a number.
-        _belleIiTransform.localPosition = new Vector3(float.Parse(val), _belleIiTransform.localPosition.y, _belleIiTransform.localPosition.z);
+        // The text is read with a dot for the decimals, whatever the culture; text that is empty or
+        // not a number throws.
+        _belleIiTransform.localPosition = new Vector3(float.Parse(val, NumberStyles.Float, CultureInfo.InvariantCulture), _belleIiTransform.localPosition.y, _belleIiTransform.localPosition.z);
     }
 
     public void SetBelleIIXTranslation(float val)
@@ -44,7 +48,7 @@ public class TransformManager : MonoBehaviour
 
     public void SetBelleIIYTranslation(string val)
     {
-        _belleIiTransform.localPosition = new Vector3(_belleIiTransform.localPosition.x, float.Parse(val), _belleIiTransform.localPosition.z);
+        _belleIiTransform.localPosition = new Vector3(_belleIiTransform.localPosition.x, float.Parse(val, NumberStyles.Float, CultureInfo.InvariantCulture), _belleIiTransform.localPosition.z);
     }
     
     public void SetBelleIIYTranslation(float val)
@@ -54,7 +58,7 @@ public class TransformManager : MonoBehaviour
     
     public void SetBelleIIZTranslation(string val)
     {
-        _belleIiTransform.localPosition = new Vector3(_belleIiTransform.localPosition.x, _belleIiTransform.localPosition.y, float.Parse(val));
+        _belleIiTransform.localPosition = new Vector3(_belleIiTransform.localPosition.x, _belleIiTransform.localPosition.y, float.Parse(val, NumberStyles.Float, CultureInfo.InvariantCulture));
     }
     
     public void SetBelleIIZTranslation(float val)
@@ -66,9 +70,7 @@ public class TransformManager : MonoBehaviour
     {
         _belleIiTransform.localPosition = _originalPosition;
         _belleIiTransform.localScale = _originalScale;
-        // The camera scale is also reset, but to the detector's original scale, not to one saved
-        // for the camera.
-        _cameraTransform.localScale = _originalScale;
+        _cameraTransform.localScale = _originalCameraScale;
     }
 
     /// <summary>

@@ -194,6 +194,10 @@ public class ControllerTests
         Assert.Equal(new ushort[] { 150, 150, 150, 150 }, Scene.Device(right).HapticPulses);
 
         play.Frames(3);
+        var jitter = 245 * Mathf.Deg2Rad;
+        Scene.Device(right).SetState(InputHandler.ButtonMask.Touchpad,
+            new Vector2((float)System.Math.Sin(jitter), (float)System.Math.Cos(jitter)));
+        play.Frames(1);
         Assert.Equal(start + 2 * 1.5f * 1.25f * 0.25f, time.GetCurrentTime(), 4);
         Assert.Equal(4, Scene.Device(right).HapticPulses.Count);
         Assert.Empty(EngineHost.Exceptions);
@@ -231,8 +235,11 @@ public class ControllerTests
     {
         var play = new Play();
         TextHandler().HighlightColor = Highlight;
+        var pointer = play.Scene.ControllerRight.GetComponent<Pointer>();
+        pointer.Activated = false;
         play.Start();
         play.Connect(true, true);
+        pointer.Activated = true;
 
         PointAt(play, "Active_CDC", false);
         Assert.Equal(Color.white, ColorOf("Active_CDC"));

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,12 +18,17 @@ public class InterfaceTests
     [Fact]
     public void PanelMovesTheDetectorSwitchesSectionsSetsTimeAndGathersTheState()
     {
-        var play = new Play().Start();
+        var play = new Play();
+        var camera = Utility.GetMainCamera().transform;
+        camera.localScale = Vector3.one * 2;
+        play.Start();
         var ui = Utility.GetInterfaceManager();
         var belle = play.Scene.BelleII.transform;
 
         ui.SetBelleIIXTranslation(1);
-        ui.SetBelleIIYTranslation(2);
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        belle.GetComponent<TransformManager>().SetBelleIIYTranslation("2.0");
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         ui.SetBelleIIZTranslation(3);
         ui.TransformBelleIIUp();
         ui.TransformBelleIIRight();
@@ -47,6 +53,7 @@ public class InterfaceTests
         ui.ResetBelleIITransform();
         Near.Point(Vector3.zero, belle.localPosition);
         Near.Point(Vector3.one, belle.localScale);
+        Near.Point(Vector3.one * 2, camera.localScale);
 
         var toggle = Control<Toggle>("Passive_Coil");
         ui.ToggleBelleIIModelSection(toggle);

@@ -29,7 +29,7 @@ public class NavigationTests
         Assert.Equal(!enclosureShown, enclosure.activeSelf);
         Assert.Equal(!cutAwayShown, cutAway.activeSelf);
 
-        play.Press(KeyCode.V).Frames(97);
+        play.Press(KeyCode.V).Press(KeyCode.V).Frames(95);
         Assert.True(Vector3.Distance(Vector3.zero, belle.position) > 1e-3f);
         play.Frames(1);
         Near.Point(Vector3.zero, belle.position);
