@@ -215,17 +215,14 @@ public class TimeManager : MonoBehaviour
         return Mathf.Pow(10, _logPlaybackSpeed) * _finePlaybackSpeed;
     }
 
-    /// <summary>
-    /// The parameter hides the field, so the assignment needs this.
-    /// </summary>
-    public void SetLoopToggle(bool _bLoop)
+    public void SetLoopToggle(bool bLoop)
     {
-        this._bLoop = _bLoop;
+        _bLoop = bLoop;
     }
 
-    public void SetLoopStartTime(float _startTime)
+    public void SetLoopStartTime(float loopStartTime)
     {
-        _loopStartTime = _startTime;
+        _loopStartTime = loopStartTime;
     }
 
     public void SetLoopStartTimeToCurrentTime()
@@ -233,9 +230,9 @@ public class TimeManager : MonoBehaviour
         SetLoopStartTime(_currentTime);
     }
 
-    public void SetLoopEndTime(float _endTime)
+    public void SetLoopEndTime(float loopEndTime)
     {
-        _loopEndTime = _endTime;
+        _loopEndTime = loopEndTime;
     }
 
     public void SetLoopEndTimeToCurrentTime()
