@@ -25,7 +25,7 @@ public class DisableControllerShadows : MonoBehaviour
             var child = transform.Find(part);
             if (child)
             {
-                var mesh = (MeshRenderer)child.GetComponent("MeshRenderer");
+                var mesh = child.GetComponent<MeshRenderer>();
                 if (mesh)
                 {
                     mesh.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;

@@ -359,14 +359,13 @@ public class EventManager : MonoBehaviour
             var rowIndex = firstRowPerTrack[curTrackId];
             // prepare particle data for the current track
             var trackLength = rowsPerTrack[curTrackId];
+            // One extra slot holds a synthetic end point at the last measurement's post point.
             var curParticleData =
                     new ParticleData
                     {
                         Measurements = new ParticleDataMeasurement[trackLength + 1],
                         MeasurementTimeStamps = new float[trackLength + 1]
-                    }
-                // One extra slot holds a synthetic end point at the last measurement's post point.
-                ; // plus 1 because I need to create an end point
+                    }; // plus 1 because I need to create an end point
 
             //first read all measurements of the rows corresponding to the current track
             for (var measIndex = 0; measIndex < trackLength; ++measIndex)

@@ -159,12 +159,11 @@ public class InputHandler : MonoBehaviour
 	// The output value has to be multiplied with Time.Deltatime by the receiving funktion.
 	public Vector3 TranslationDirection(ControllerMode mode)
 	{
-		Vector3 direction = new Vector3();
 		var index = (int)mode;
 
 		_controllerPos[index] = _trackedObjects[index].transform.position;
 
-		direction = _controllerPos[index] - _controllerPosOld[index];
+		Vector3 direction = _controllerPos[index] - _controllerPosOld[index];
 
 		return direction * ControllerAcceleration;
 	}

@@ -42,7 +42,7 @@ public class ParticleConstantsManager : MonoBehaviour
         // Splits on '\n' only, so a table saved with CRLF endings leaves a trailing '\r' on the
         // last field of every row.
         // Empty lines, such as the one a final newline leaves, are dropped.
-        string[] lines = ParticleConstantsDataFile.text.Split(new[] { "\n"[0] }, StringSplitOptions.RemoveEmptyEntries);
+        string[] lines = ParticleConstantsDataFile.text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
         // The header row fixes the column count; a later row with more fields than the header
         // overflows the array, while fewer fields leave null cells.
         int lengthOfRows = lines[0].Split(',').Length;
@@ -104,9 +104,9 @@ public class ParticleConstantsManager : MonoBehaviour
             // black. Example: 255,128,0 becomes (1, 0.502, 0).
             if (colorValueB.Length > 0)
             {
-                _thisColor.r = (Convert.ToSingle(colorValueR)) / 255;
-                _thisColor.g = (Convert.ToSingle(colorValueG)) / 255;
-                _thisColor.b = (Convert.ToSingle(colorValueB)) / 255;
+                _thisColor.r = Convert.ToSingle(colorValueR) / 255;
+                _thisColor.g = Convert.ToSingle(colorValueG) / 255;
+                _thisColor.b = Convert.ToSingle(colorValueB) / 255;
             }
 
             _thisColor.a = 1;
@@ -131,7 +131,7 @@ public class ParticleConstantsManager : MonoBehaviour
                 // null texture and sprite rather than the defaults.
                 thisParticle.Texture = Resources.Load("Sprites/Particles/" + somename) as Texture;
 
-                thisParticle.Sprite = (Sprite)Resources.Load<Sprite>("Sprites/Particles/"+somename);
+                thisParticle.Sprite = Resources.Load<Sprite>("Sprites/Particles/"+somename);
 
                 // Color is a struct, so each entry keeps its own copy of the shared field.
                 thisParticle.Color = _thisColor;
@@ -233,8 +233,7 @@ public class ParticleConstantsManager : MonoBehaviour
     public float GetScaleByParticleType(string particleType)
     {
         // Always 0, whatever the type.
-        float scale = 0f;
-        return scale;
+        return 0f;
     }
 
 }

@@ -48,7 +48,6 @@ public class ParticleTrailController : MonoBehaviour
     public void RecordPosition()
     {
         Vector3 localPosition = transform.localPosition;
-        var worldPosition = BelleII.transform.position;
         var scale = BelleII.transform.localScale.x;
         // Recording and drawing only happen while Alive; nothing is drawn for Potential or Dead
         // particles.
@@ -86,7 +85,7 @@ public class ParticleTrailController : MonoBehaviour
                     Vector3 first = _previousPositions[i] * scale;
                     Vector3 second = _previousPositions[i + 1] * scale;
 
-                    TrailColor.a = Math.Min(1, (i * 1.5f) / (positionCount));
+                    TrailColor.a = Math.Min(1, i * 1.5f / positionCount);
 
                     // The fade computed just above is overwritten, so every segment is drawn at
                     // 0.75 alpha.
@@ -97,7 +96,7 @@ public class ParticleTrailController : MonoBehaviour
                 // Draw last line segment from newest point to current position
                 if (positionCount > 0)
                 {
-                    Vector3 previousPosition = _previousPositions[(positionCount - 1)] * scale;
+                    Vector3 previousPosition = _previousPositions[positionCount - 1] * scale;
                     Vector3 scaledLocalPosition = localPosition * scale;
 
                     _particleTrailsManager.AddLine(previousPosition, scaledLocalPosition, TrailColor);
@@ -108,7 +107,7 @@ public class ParticleTrailController : MonoBehaviour
 
     public Vector3 TransformPosition(Vector3 position, Vector3 offset, float scale)
     {
-        return (position) * scale;
+        return position * scale;
     }
 
     public void HandleTimeSkip()

@@ -64,10 +64,10 @@ public class PathLinesController : MonoBehaviour
             {
                 ParticleDataMeasurement[] measurements = ParticlesData[i].Measurements;
                 // use the starting measurement of each measurement pair, if the measurement time is less than the time requested
-                for (var j = 0; j < (measurements.Length - 1); j++)
+                for (var j = 0; j < measurements.Length - 1; j++)
                 {
-                    args.Start = ( measurements[j].PrePoint ) * scale;
-                    args.End = ( measurements[j].PostPoint ) * scale;
+                    args.Start = measurements[j].PrePoint * scale;
+                    args.End = measurements[j].PostPoint * scale;
                     args.Radius = 0.003f;
                     args.Color = particleColor;
                     args.GlowIntensityMultiplier = 0;

@@ -26,7 +26,7 @@ public class SpriteController : MonoBehaviour
   /// Leaves the current name unchanged for CurrentSprite and toggling.
   /// </summary>
   public void SetOriginalSprite() {
-    _image.sprite = Sprites[(int) 0];
+    _image.sprite = Sprites[0];
   }
 
 

@@ -59,9 +59,9 @@ public static class Utility
         if (inArray.GetLength(0) > 1)
         {
             int result = -1;
-            // The operands are ints, so the division already truncates. With bottom 0 and top 10,
-            // row 5 is checked against row 6.
-            int indexToCheck = Mathf.FloorToInt( ((topIndex - bottomIndex) / 2) + bottomIndex );
+            // The operands are ints, so the division truncates. With bottom 0 and top 10, row 5 is
+            // checked against row 6.
+            int indexToCheck = (topIndex - bottomIndex) / 2 + bottomIndex;
             if (recursionDepth > 25)
             {
                 return -1;

@@ -152,11 +152,6 @@ namespace UnityEngine
             return Components.FirstOrDefault(c => !c.Destroyed && type.IsInstanceOfType(c));
         }
 
-        internal Component GetComponent(string type)
-        {
-            return Components.FirstOrDefault(c => !c.Destroyed && c.GetType().Name == type);
-        }
-
         public T GetComponentInChildren<T>() where T : class
         {
             return GetComponentsInChildren<T>().FirstOrDefault();
@@ -229,7 +224,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() where T : class { return Owner.GetComponent<T>(); }
-        public Component GetComponent(string type) { return Owner.GetComponent(type); }
         public T[] GetComponentsInChildren<T>() where T : class { return Owner.GetComponentsInChildren<T>(); }
 
         internal virtual void OnAdded() { }

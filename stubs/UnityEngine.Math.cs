@@ -17,7 +17,6 @@ namespace UnityEngine
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         internal static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 
         /// <summary>
