@@ -32,13 +32,13 @@ public class DistanceCalculator : MonoBehaviour
     private const int Size = 6;
     private readonly Plane[] _planes = new Plane[Size];
     private readonly Vector3[] _planeNormals = new Vector3[Size];
-    private Transform _belleIiTransform;
+    private Transform _belleIITransform;
     private ControllManager _controllManager;
 
     // Use this for initialization
     private void Start()
     {
-        _belleIiTransform = Utility.GetBelleIIObject().transform;
+        _belleIITransform = Utility.GetBelleIIObject().transform;
         _controllManager = Utility.GetControllManager();
 
         // Define Normals
@@ -66,7 +66,7 @@ public class DistanceCalculator : MonoBehaviour
         var allowed = true;
 
         // Get position to check
-        var checkDetPos = (_belleIiTransform.position + translation * _planeNormals[(int)dir]);
+        var checkDetPos = _belleIITransform.position + translation * _planeNormals[(int)dir];
 
         // The absolute value is used, so being too near a plane from either side blocks the move.
         var dist = _planes[(int)dir].GetDistanceToPoint(checkDetPos);

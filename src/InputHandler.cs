@@ -184,11 +184,11 @@ public class InputHandler : MonoBehaviour
 	public float GetTouchPadRevolve(ControllerMode mode)
 	{
 		var index = (int)mode;
-		Vector2 _touchpadInput = _devices[index].GetAxis(EVRButtonId.k_EButton_Axis0);
-		Vector2 a = _touchpadInputOld[index];
+		Vector2 touchpadInput = _devices[index].GetAxis(EVRButtonId.k_EButton_Axis0);
+		Vector2 touchpadInputOld = _touchpadInputOld[index];
 
-		var z = a.x * _touchpadInput.y - a.y * _touchpadInput.x;  // cross product of new and old touchpad input z-value
-		var angle = Vector2.SignedAngle(_touchpadInput, a);
+		var z = touchpadInputOld.x * touchpadInput.y - touchpadInputOld.y * touchpadInput.x;  // cross product of new and old touchpad input z-value
+		var angle = Vector2.SignedAngle(touchpadInput, touchpadInputOld);
 		var velocity = 0.0f;
 		if (!Mathf.Approximately(z, 0f) && Mathf.Abs(angle) > 10)
 		{
@@ -196,7 +196,7 @@ public class InputHandler : MonoBehaviour
 			velocity = 1.5f * Mathf.Sign(angle);
 		}
 
-		_touchpadInputOld[index] = _touchpadInput;
+		_touchpadInputOld[index] = touchpadInput;
 
 		return velocity;
 	}

@@ -24,7 +24,7 @@ public class MeshMerger : MonoBehaviour
 			GameObject[] objs = GameObject.FindGameObjectsWithTag(parentName);
 
 			// Get matrizes and materials
-			Matrix4x4 myTransform_worldToLocalMatrix = myTransform.worldToLocalMatrix;
+			Matrix4x4 worldToLocalMatrix = myTransform.worldToLocalMatrix;
 			Material oldMat = parent.GetComponentInChildren<Renderer>().sharedMaterial;
 
 			// Combine all children meshes
@@ -33,7 +33,7 @@ public class MeshMerger : MonoBehaviour
 			{
 				MeshFilter meshF = objs[i].GetComponent<MeshFilter>();
 				combine[i].mesh = meshF.sharedMesh;
-				combine[i].transform = myTransform_worldToLocalMatrix * meshF.transform.localToWorldMatrix;
+				combine[i].transform = worldToLocalMatrix * meshF.transform.localToWorldMatrix;
 				meshF.gameObject.SetActive(false);
 			}
 
@@ -44,8 +44,8 @@ public class MeshMerger : MonoBehaviour
 
 			// Add new combined mesh
 			parent.AddComponent(typeof(MeshRenderer));
-			Renderer rendere = myTransform.GetComponent<Renderer>();
-			rendere.sharedMaterial = oldMat;
+			Renderer renderer = myTransform.GetComponent<Renderer>();
+			renderer.sharedMaterial = oldMat;
 
 			// Restore tag
 			parent.tag = parentName;
@@ -67,8 +67,8 @@ public class MeshMerger : MonoBehaviour
 			// Remove shadow
 			if (NoShadows)
 			{
-				rendere.shadowCastingMode = ShadowCastingMode.Off;
-				rendere.receiveShadows = false;
+				renderer.shadowCastingMode = ShadowCastingMode.Off;
+				renderer.receiveShadows = false;
 			}
 
 			// Activate result

@@ -24,7 +24,7 @@ public class MeshMergerController : MonoBehaviour
 			GameObject[] objs = GameObject.FindGameObjectsWithTag(parentName);
 
 			// Get matrizes and materials
-			Matrix4x4 myTransform_worldToLocalMatrix = myTransform.worldToLocalMatrix;
+			Matrix4x4 worldToLocalMatrix = myTransform.worldToLocalMatrix;
 			Material oldMat = parent.GetComponentInChildren<Renderer>().sharedMaterial;
 
 			// Combine all children meshes
@@ -36,7 +36,7 @@ public class MeshMergerController : MonoBehaviour
 				Debug.Log(parentName + " " + objs[i].name + " vertices: " + meshF.mesh.vertices.Length);
 				
 				combine[i].mesh = meshF.sharedMesh;
-				combine[i].transform = myTransform_worldToLocalMatrix * meshF.transform.localToWorldMatrix;
+				combine[i].transform = worldToLocalMatrix * meshF.transform.localToWorldMatrix;
 				meshF.gameObject.SetActive(false);
 			}
 
@@ -47,8 +47,8 @@ public class MeshMergerController : MonoBehaviour
 
 			// Add new combined mesh
 			parent.AddComponent(typeof(MeshRenderer));
-			Renderer rendere = myTransform.GetComponent<Renderer>();
-			rendere.sharedMaterial = oldMat;
+			Renderer renderer = myTransform.GetComponent<Renderer>();
+			renderer.sharedMaterial = oldMat;
 
 			// Restore tag
 			parent.tag = parentName;
@@ -70,8 +70,8 @@ public class MeshMergerController : MonoBehaviour
 			// Remove shadow
 			if (NoShadows)
 			{
-				rendere.shadowCastingMode = ShadowCastingMode.Off;
-				rendere.receiveShadows = false;
+				renderer.shadowCastingMode = ShadowCastingMode.Off;
+				renderer.receiveShadows = false;
 			}
 
 			// Activate result

@@ -71,7 +71,7 @@ public class ParticleConstantsManager : MonoBehaviour
     /// </summary>
     private Dictionary<string, ParticleTypeConstants> CreateDataStructureFromCsvData(ref string[,] csvData)
     {
-        Dictionary<string,ParticleTypeConstants> particlesByAbbreviatedType = new Dictionary<string, ParticleTypeConstants>(StringComparer.OrdinalIgnoreCase);
+        Dictionary<string,ParticleTypeConstants> particlesByType = new Dictionary<string, ParticleTypeConstants>(StringComparer.OrdinalIgnoreCase);
         // start at 1, because we need to skip the header row, and end at length -1 because last row is blank
         for ( int i = 1; i < csvData.GetLength(0) - 1; i++)
         {
@@ -114,7 +114,7 @@ public class ParticleConstantsManager : MonoBehaviour
                 
             // The entry is stored under the full type, so a later row with the same full type is
             // skipped.
-            if (!particlesByAbbreviatedType.ContainsKey(particleType))
+            if (!particlesByType.ContainsKey(particleType))
             {
 
                 ParticleTypeConstants thisParticle = new ParticleTypeConstants
@@ -125,13 +125,13 @@ public class ParticleConstantsManager : MonoBehaviour
 
                 // '*' is replaced with '_' to build the resource file name, so "K*" loads
                 // "Sprites/Particles/K_".
-                string somename = abbreviatedType.Replace('*', '_');
+                string resourceName = abbreviatedType.Replace('*', '_');
 
                 // Resources.Load returns null when no asset has that name; the type then keeps a
                 // null texture and sprite rather than the defaults.
-                thisParticle.Texture = Resources.Load("Sprites/Particles/" + somename) as Texture;
+                thisParticle.Texture = Resources.Load("Sprites/Particles/" + resourceName) as Texture;
 
-                thisParticle.Sprite = Resources.Load<Sprite>("Sprites/Particles/"+somename);
+                thisParticle.Sprite = Resources.Load<Sprite>("Sprites/Particles/"+resourceName);
 
                 // Color is a struct, so each entry keeps its own copy of the shared field.
                 thisParticle.Color = _thisColor;
@@ -139,10 +139,10 @@ public class ParticleConstantsManager : MonoBehaviour
                 thisParticle.Mass = mass;
                 thisParticle.Charge = charge;
 
-                particlesByAbbreviatedType.Add(particleType, thisParticle);
+                particlesByType.Add(particleType, thisParticle);
             }
         }
-        return particlesByAbbreviatedType;
+        return particlesByType;
     }
 
 

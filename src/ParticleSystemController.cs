@@ -17,7 +17,7 @@ public class ParticleSystemController : MonoBehaviour
     private ParticleSystem _myparticleSystem;
     private ParticleSystem.Particle[] _points;
 
-    private GameObject _belleIi;
+    private GameObject _belleII;
     private TimeManager _timeManager;
     private ParticleConstantsManager _particleConstantsManager;
 
@@ -95,7 +95,7 @@ public class ParticleSystemController : MonoBehaviour
         for (int i = 0; i < _particlesData.Length; i++)
         {
 
-            GameObject currentParticleGameObject = Instantiate(particleGameObjectPrefab, Vector3.zero, Quaternion.identity, _belleIi.transform);
+            GameObject currentParticleGameObject = Instantiate(particleGameObjectPrefab, Vector3.zero, Quaternion.identity, _belleII.transform);
 
             currentParticleGameObject.transform.localPosition = Vector3.zero;
 
@@ -121,7 +121,7 @@ public class ParticleSystemController : MonoBehaviour
 
     private void InitializeObjectReferences()
     {
-        _belleIi = Utility.GetBelleIIObject();
+        _belleII = Utility.GetBelleIIObject();
         _timeManager = Utility.GetTimeManager();
         _particleConstantsManager = Utility.GetParticleConstantsManager();
         _myparticleSystem = GetComponent<ParticleSystem>();

@@ -102,7 +102,7 @@ public class TextHandler : MonoBehaviour
     void FindAndSetMaterial(string tag)
     {
         GameObject[] objects = GameObject.FindGameObjectsWithTag(tag);
-        Material tmp = null;
+        Material highlightMaterial = null;
 
         for (int i = 0; i < objects.Length; i++)
         {
@@ -115,11 +115,11 @@ public class TextHandler : MonoBehaviour
                 // Renderer.material returns an instance for this renderer, so it is this instance
                 // that gets restored later for every object with the tag.
                 _originalMaterial = interactiveRenderer.material;
-                tmp = new Material(_originalMaterial);
-                tmp.color = HighlightColor;
+                highlightMaterial = new Material(_originalMaterial);
+                highlightMaterial.color = HighlightColor;
             }
 
-            interactiveRenderer.material = tmp;
+            interactiveRenderer.material = highlightMaterial;
             // Renderers are added on every highlight and never removed, so the list only grows.
             _renderer.Add(interactiveRenderer);
         }
@@ -232,6 +232,6 @@ public class TextHandler : MonoBehaviour
         }
 
 
-        return _pointer ? true : false;
+        return _pointer;
     }
 }

@@ -6,7 +6,7 @@ public class TransformManager : MonoBehaviour
 {
     // Components
     private Transform _cameraTransform;
-    private Transform _belleIiTransform;
+    private Transform _belleIITransform;
 
     /// <summary>
     /// Local position and scale are captured at Start so that ResetBelleIITransform can restore
@@ -22,10 +22,10 @@ public class TransformManager : MonoBehaviour
     void Start ()
     {
         _cameraTransform = Utility.GetMainCamera().transform;
-        _belleIiTransform = Utility.GetBelleIIObject().transform;
+        _belleIITransform = Utility.GetBelleIIObject().transform;
 
-        _originalPosition = _belleIiTransform.localPosition;
-        _originalScale = _belleIiTransform.localScale;
+        _originalPosition = _belleIITransform.localPosition;
+        _originalScale = _belleIITransform.localScale;
         _originalCameraScale = _cameraTransform.localScale;
     }
 
@@ -38,38 +38,38 @@ public class TransformManager : MonoBehaviour
     {
         // The text is read with a dot for the decimals, whatever the culture; text that is empty or
         // not a number throws.
-        _belleIiTransform.localPosition = new Vector3(float.Parse(val, NumberStyles.Float, CultureInfo.InvariantCulture), _belleIiTransform.localPosition.y, _belleIiTransform.localPosition.z);
+        _belleIITransform.localPosition = new Vector3(float.Parse(val, NumberStyles.Float, CultureInfo.InvariantCulture), _belleIITransform.localPosition.y, _belleIITransform.localPosition.z);
     }
 
     public void SetBelleIIXTranslation(float val)
     {
-        _belleIiTransform.localPosition = new Vector3(val, _belleIiTransform.localPosition.y, _belleIiTransform.localPosition.z);
+        _belleIITransform.localPosition = new Vector3(val, _belleIITransform.localPosition.y, _belleIITransform.localPosition.z);
     }
 
     public void SetBelleIIYTranslation(string val)
     {
-        _belleIiTransform.localPosition = new Vector3(_belleIiTransform.localPosition.x, float.Parse(val, NumberStyles.Float, CultureInfo.InvariantCulture), _belleIiTransform.localPosition.z);
+        _belleIITransform.localPosition = new Vector3(_belleIITransform.localPosition.x, float.Parse(val, NumberStyles.Float, CultureInfo.InvariantCulture), _belleIITransform.localPosition.z);
     }
     
     public void SetBelleIIYTranslation(float val)
     {
-        _belleIiTransform.localPosition = new Vector3(_belleIiTransform.localPosition.x, val, _belleIiTransform.localPosition.z);
+        _belleIITransform.localPosition = new Vector3(_belleIITransform.localPosition.x, val, _belleIITransform.localPosition.z);
     }
     
     public void SetBelleIIZTranslation(string val)
     {
-        _belleIiTransform.localPosition = new Vector3(_belleIiTransform.localPosition.x, _belleIiTransform.localPosition.y, float.Parse(val, NumberStyles.Float, CultureInfo.InvariantCulture));
+        _belleIITransform.localPosition = new Vector3(_belleIITransform.localPosition.x, _belleIITransform.localPosition.y, float.Parse(val, NumberStyles.Float, CultureInfo.InvariantCulture));
     }
     
     public void SetBelleIIZTranslation(float val)
     {
-        _belleIiTransform.localPosition = new Vector3(_belleIiTransform.localPosition.x, _belleIiTransform.localPosition.y, val);
+        _belleIITransform.localPosition = new Vector3(_belleIITransform.localPosition.x, _belleIITransform.localPosition.y, val);
     }
 
     public void ResetBelleIITransform()
     {
-        _belleIiTransform.localPosition = _originalPosition;
-        _belleIiTransform.localScale = _originalScale;
+        _belleIITransform.localPosition = _originalPosition;
+        _belleIITransform.localScale = _originalScale;
         _cameraTransform.localScale = _originalCameraScale;
     }
 
@@ -79,39 +79,39 @@ public class TransformManager : MonoBehaviour
     public void TransformBelleIIDown() { TransformBelleIIDown(_buttonTranslationAmount); }
     public void TransformBelleIIDown(float amount) // Move away from user (world coords)
     {
-        Vector3 currentTransform = _belleIiTransform.localPosition;
-        _belleIiTransform.localPosition = new Vector3(currentTransform.x, currentTransform.y - amount, currentTransform.z);
+        Vector3 currentTransform = _belleIITransform.localPosition;
+        _belleIITransform.localPosition = new Vector3(currentTransform.x, currentTransform.y - amount, currentTransform.z);
     }
 
     public void TransformBelleIIUp() { TransformBelleIIUp(_buttonTranslationAmount); }
     public void TransformBelleIIUp(float amount) // Move toward user (world coords)
     {
-        Vector3 currentTransform = _belleIiTransform.localPosition;
-        _belleIiTransform.localPosition = new Vector3(currentTransform.x, currentTransform.y + amount, currentTransform.z);
+        Vector3 currentTransform = _belleIITransform.localPosition;
+        _belleIITransform.localPosition = new Vector3(currentTransform.x, currentTransform.y + amount, currentTransform.z);
     }
 
     public void TransformBelleIIRight() // Move right from user perspective (world coords)
     {
-        Vector3 currentTransform = _belleIiTransform.localPosition;
-        _belleIiTransform.localPosition = new Vector3(currentTransform.x + _buttonTranslationAmount, currentTransform.y, currentTransform.z);
+        Vector3 currentTransform = _belleIITransform.localPosition;
+        _belleIITransform.localPosition = new Vector3(currentTransform.x + _buttonTranslationAmount, currentTransform.y, currentTransform.z);
     }
 
     public void TransformBelleIILeft() // Move left from user perspective (world coords)
     {
-        Vector3 currentTransform = _belleIiTransform.localPosition;
-        _belleIiTransform.localPosition = new Vector3(currentTransform.x - _buttonTranslationAmount, currentTransform.y, currentTransform.z);
+        Vector3 currentTransform = _belleIITransform.localPosition;
+        _belleIITransform.localPosition = new Vector3(currentTransform.x - _buttonTranslationAmount, currentTransform.y, currentTransform.z);
     }
 
     public void TransformBelleIIForward() // Move away from user (world coords)
     {
-        Vector3 currentTransform = _belleIiTransform.localPosition;
-        _belleIiTransform.localPosition = new Vector3(currentTransform.x, currentTransform.y, currentTransform.z + _buttonTranslationAmount);
+        Vector3 currentTransform = _belleIITransform.localPosition;
+        _belleIITransform.localPosition = new Vector3(currentTransform.x, currentTransform.y, currentTransform.z + _buttonTranslationAmount);
     }
 
     public void TransformBelleIIBack() // Move toward user (world coords)
     {
-        Vector3 currentTransform = _belleIiTransform.localPosition;
-        _belleIiTransform.localPosition = new Vector3(currentTransform.x, currentTransform.y, currentTransform.z - _buttonTranslationAmount);
+        Vector3 currentTransform = _belleIITransform.localPosition;
+        _belleIITransform.localPosition = new Vector3(currentTransform.x, currentTransform.y, currentTransform.z - _buttonTranslationAmount);
     }
 
 
@@ -121,18 +121,18 @@ public class TransformManager : MonoBehaviour
     {
         // A negative maxDistanceDelta makes MoveTowards move away from the camera; this distance
         // includes height, unlike the toward-user move.
-        _belleIiTransform.position = Vector3.MoveTowards(_belleIiTransform.position, _cameraTransform.position, -amount);
+        _belleIITransform.position = Vector3.MoveTowards(_belleIITransform.position, _cameraTransform.position, -amount);
 
         // If the model ends up exactly on the camera, it is nudged by 0.01 per axis so that later
         // moves still have a direction.
-        if (Mathf.Approximately((_belleIiTransform.position - _cameraTransform.position).sqrMagnitude, 0f))
+        if (Mathf.Approximately((_belleIITransform.position - _cameraTransform.position).sqrMagnitude, 0f))
         {
-            _belleIiTransform.position = _cameraTransform.position + new Vector3(.01f, .01f, .01f);
+            _belleIITransform.position = _cameraTransform.position + new Vector3(.01f, .01f, .01f);
         }
 
-        Debug.Log("belleIITransform.position: " + _belleIiTransform.position +
+        Debug.Log("belleIITransform.position: " + _belleIITransform.position +
                   "  camTransform: " + _cameraTransform.position + " - amount: " + -amount
-                  + " MoveTowards: " + Vector3.MoveTowards(_belleIiTransform.position, _cameraTransform.position, -amount));
+                  + " MoveTowards: " + Vector3.MoveTowards(_belleIITransform.position, _cameraTransform.position, -amount));
     }
 
 
@@ -142,8 +142,8 @@ public class TransformManager : MonoBehaviour
         Vector3 target = _cameraTransform.position;
         // Height is held fixed so that the approach happens in the horizontal plane only;
         // MoveTowards stops at the target rather than overshooting it.
-        target.y = _belleIiTransform.position.y; // keep height
-        _belleIiTransform.position = Vector3.MoveTowards(_belleIiTransform.position, target,
+        target.y = _belleIITransform.position.y; // keep height
+        _belleIITransform.position = Vector3.MoveTowards(_belleIITransform.position, target,
             amount);
     }
 
@@ -156,7 +156,7 @@ public class TransformManager : MonoBehaviour
         // right vector tilted 30°, the step is cos 30 ≈ 0.87 × amount.
         cameraToBelleII.y = 0; // lateral = parallel to xz-plane only
 
-        _belleIiTransform.Translate(cameraToBelleII * amount, Space.World);
+        _belleIITransform.Translate(cameraToBelleII * amount, Space.World);
     }
 
     public void TransformBelleIIRelative_LeftFromUser() { TransformBelleIIRelative_LeftFromUser(.1f); }
@@ -165,6 +165,6 @@ public class TransformManager : MonoBehaviour
         Vector3 cameraToBelleII = _cameraTransform.right.normalized;
         cameraToBelleII.y = 0; // lateral = parallel to xz-plane only
 
-        _belleIiTransform.Translate(cameraToBelleII * -amount, Space.World);
+        _belleIITransform.Translate(cameraToBelleII * -amount, Space.World);
     }
 }
