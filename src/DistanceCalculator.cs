@@ -42,14 +42,14 @@ public class DistanceCalculator : MonoBehaviour
         _controllManager = Utility.GetControllManager();
 
         // Define Normals
-        _planeNormals[0] = new Vector3(0, 0, -1);
+        _planeNormals[(int)Directions.Left] = new Vector3(0, 0, -1);
         // Opposite walls share a normal (Left/Right on z, Front/Back on x, Top/Bottom on y), so a
         // positive translation moves toward one wall and away from the other.
-        _planeNormals[1] = new Vector3(1, 0, 0);
-        _planeNormals[2] = new Vector3(0, 1, 0);
-        _planeNormals[3] = new Vector3(0, 0, -1);
-        _planeNormals[4] = new Vector3(0, 1, 0);
-        _planeNormals[5] = new Vector3(1, 0, 0);
+        _planeNormals[(int)Directions.Front] = new Vector3(1, 0, 0);
+        _planeNormals[(int)Directions.Top] = new Vector3(0, 1, 0);
+        _planeNormals[(int)Directions.Right] = new Vector3(0, 0, -1);
+        _planeNormals[(int)Directions.Bottom] = new Vector3(0, 1, 0);
+        _planeNormals[(int)Directions.Back] = new Vector3(1, 0, 0);
 
         // Initialize Planes
         for (var i = 0; i < Size; i++)
